@@ -75,11 +75,11 @@ namespace TELVATIX
 
 		public PictureBox Out33;
 
-		private Label label82;
+		public Label label82;
 
 		public PictureBox Out32;
 
-		private Label label83;
+		public Label label83;
 
 		private Label label65;
 
@@ -255,9 +255,9 @@ namespace TELVATIX
 
 		public PictureBox Inp42;
 
-		private Label label84;
+		public Label label84;
 
-		private Label label85;
+		public Label label85;
 
 		public PictureBox Inp40;
 
@@ -265,7 +265,7 @@ namespace TELVATIX
 
 		public PictureBox Inp38;
 
-		private Label label86;
+		public Label label86;
 
 		public PictureBox Inp37;
 
@@ -543,7 +543,7 @@ namespace TELVATIX
 
 		private Label label66;
 
-		private Label label38;
+		public Label label38;
 
 		private TabPage tabPage5;
 

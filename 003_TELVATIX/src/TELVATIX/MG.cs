@@ -5,7 +5,7 @@ namespace TELVATIX
     /// <summary>
     /// Static references shared across the program; both start out null.
     /// </summary>
-    public class MG
+    public partial class MG
     {
         public static XYZDemoConfig xyzDemoConfig;
         public static XYZDemoDialog xyzDemoDialog;

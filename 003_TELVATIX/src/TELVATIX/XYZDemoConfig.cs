@@ -5,7 +5,7 @@ namespace TELVATIX
     /// <summary>
     /// On/off flags for the demo window and its X, Y and Z axes.
     /// </summary>
-    public class XYZDemoConfig
+    public partial class XYZDemoConfig
     {
         public bool enableDlg, enableX, enableY, enableZ;
     }

@@ -1,0 +1,69 @@
+// Native types that parts 002 and 003 name only in signatures (always behind a pointer, their
+// fields never read): declared plainly. Compiled into both parts.
+namespace CrtImplementationDetails
+{
+  internal struct Progress
+  {
+    internal enum State
+    {
+      Idle,
+      Started,
+      Completed
+    }
+  }
+
+  internal struct LanguageSupport
+  {
+  }
+
+  internal class ThisModule
+  {
+  }
+}
+
+internal enum __enative_startup_state
+{
+  __uninitialized,
+  __initializing,
+  __initialized
+}
+
+internal struct HWND__
+{
+}
+
+internal struct HMENU__
+{
+}
+
+internal struct HKEY__
+{
+}
+
+internal struct HINSTANCE__
+{
+}
+
+internal struct tagMENUITEMINFOA
+{
+}
+
+internal struct _s__ThrowInfo
+{
+}
+
+internal struct _RTL_CRITICAL_SECTION
+{
+}
+
+internal struct _EXCEPTION_POINTERS
+{
+}
+
+internal struct IBindStatusCallback
+{
+}
+
+internal struct IUnknown
+{
+}
