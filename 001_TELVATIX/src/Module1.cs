@@ -365,7 +365,7 @@ internal partial class Module1
 				}
 				length = (int)(end - msg);
 			}
-			ih((ATL.bb*)errorText, msg, length);
+			SetString((ATL.CSimpleStringT*)errorText, msg, (sbyte*)length);
 		}
 	}
 
