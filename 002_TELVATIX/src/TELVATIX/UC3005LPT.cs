@@ -179,7 +179,7 @@ namespace TELVATIX
 			Module1.DereferenceAxisOnEstop = checkBox5.Checked;
 		}
 		/// <summary>
-		/// With true, mi runs first and the base dispose always follows, even if mi throws.
+		/// With true, ReleaseComponents runs first and the base dispose always follows, even if it throws.
 		/// </summary>
 		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
 		{
@@ -187,7 +187,7 @@ namespace TELVATIX
 			{
 				try
 				{
-					mi();
+					ReleaseComponents();
 				}
 				finally
 				{
