@@ -4,7 +4,7 @@
 // is computed from what it is sent: blocks queue and run at most one a millisecond, slower when
 // the largest axis move needs more time at the loaded step rate; jogs move their axis; outputs
 // stay as last set. Typed commands: inp N 0|1 (N 0 to 4), estop 0|1, limit soft|hard|home 0|1,
-// probe 0|1, status.
+// probe 0|1, status. Part 002's stand-in (Usb002.cs) builds on this one.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -12,10 +12,10 @@ using System.IO;
 
 namespace Controller
 {
-	internal sealed class Usb001 : IController
+	internal class Usb001 : IController
 	{
 		private const int Capacity = 1000;
-		private static readonly int[] StepRates = { 100000, 50000, 25000 };
+		protected static readonly int[] StepRates = { 100000, 50000, 25000 };
 
 		private readonly Stopwatch clock = Stopwatch.StartNew();
 		private readonly Queue<int[]> blocks = new Queue<int[]>();
@@ -29,8 +29,8 @@ namespace Controller
 		private int outputs = 65535;
 		private int inputs;
 		private bool estop, softLimit, hardLimit, homeSwitch, probe;
-		private int stepRate;
-		private int prescale = 1;
+		protected int stepRate;
+		protected int prescale = 1;
 		private bool thcDwell, dereference;
 		private bool spindle;
 		private int spindleDir;
@@ -110,7 +110,7 @@ namespace Controller
 		}
 
 		// Answers one request; null for a code it doesn't know.
-		private byte[] Handle(int code, BinaryReader request)
+		protected virtual byte[] Handle(int code, BinaryReader request)
 		{
 			MemoryStream reply = new MemoryStream();
 			BinaryWriter writer = new BinaryWriter(reply);
@@ -125,7 +125,7 @@ namespace Controller
 					prescale = request.ReadUInt16();
 					thcDwell = request.ReadBoolean();
 					dereference = request.ReadBoolean();
-					Log("parameters: step rate " + StepRates[stepRate] + ", index prescaler " + prescale + ", THC dwell " + thcDwell + ", dereference on estop " + dereference);
+					Log("parameters: " + Settings());
 					break;
 				case 3:
 					spindle = true;
@@ -186,19 +186,25 @@ namespace Controller
 					writer.Write((byte)inputs);
 					writer.Write((byte)Flags());
 					writer.Write((ushort)outputs);
-					writer.Write((ushort)blocks.Count);
-					writer.Write((ushort)badFrames);
-					writer.Write((ushort)refusedBlocks);
-					writer.Write((int)(clock.ElapsedMilliseconds / 1000));
-					foreach (double p in position)
-					{
-						writer.Write((int)Math.Round(p));
-					}
+					WriteFigures(writer);
 					break;
 				default:
 					return null;
 			}
 			return reply.ToArray();
+		}
+
+		// The status reply's buffer fill, error figures, time in seconds and positions.
+		protected void WriteFigures(BinaryWriter writer)
+		{
+			writer.Write((ushort)blocks.Count);
+			writer.Write((ushort)badFrames);
+			writer.Write((ushort)refusedBlocks);
+			writer.Write((int)(clock.ElapsedMilliseconds / 1000));
+			foreach (double p in position)
+			{
+				writer.Write((int)Math.Round(p));
+			}
 		}
 
 		private void Queue(int[] point)
@@ -240,7 +246,7 @@ namespace Controller
 			{
 				steps = Math.Max(steps, Math.Abs(point[n] - from[n]));
 			}
-			return Math.Max(1, steps * 1000 / StepRates[stepRate]);
+			return Math.Max(1, steps * 1000 / (StepRates[stepRate] * FeedOverride));
 		}
 
 		// Runs the blocks and the jog up to now.
@@ -276,7 +282,12 @@ namespace Controller
 			jogAxis = -1;
 		}
 
-		private int Flags()
+		// The factors a controller may apply to its feed and its spindle speed.
+		protected virtual double FeedOverride => 1;
+
+		protected virtual double SpindleOverride => 1;
+
+		protected int Flags()
 		{
 			return (jogAxis >= 0 ? 1 : 0) | (homeSwitch ? 2 : 0) | (blocks.Count > 0 || jogAxis >= 0 ? 4 : 0) | (softLimit ? 8 : 0)
 				| (hardLimit ? 16 : 0) | (backlash && blocks.Count > 0 ? 32 : 0) | (probe ? 64 : 0) | (estop ? 128 : 0);
@@ -284,15 +295,17 @@ namespace Controller
 
 		private string SpindleText()
 		{
-			return (spindleDir != 0 ? "ccw " : "cw ") + Math.Round(spindleSpeed * 100) + "%";
+			return (spindleDir != 0 ? "ccw " : "cw ") + Math.Round(spindleSpeed * SpindleOverride * 100) + "%";
 		}
 
-		private static void Log(string text)
+		protected virtual string Name => "001";
+
+		protected void Log(string text)
 		{
-			Console.WriteLine("001 < " + text);
+			Console.WriteLine(Name + " < " + text);
 		}
 
-		public string Command(string[] words)
+		public virtual string Command(string[] words)
 		{
 			Advance();
 			bool on = words.Length > 1 && words[words.Length - 1] == "1";
@@ -341,12 +354,26 @@ namespace Controller
 				case "status":
 					break;
 				default:
-					return "commands: inp N 0|1, estop 0|1, limit soft|hard|home 0|1, probe 0|1, status, quit";
+					return "commands: " + Help + "estop 0|1, limit soft|hard|home 0|1, probe 0|1, status, quit";
 			}
 			return Status();
 		}
 
-		private string Status()
+		protected virtual string Help => "inp N 0|1, ";
+
+		// The output and input lines as the status shows them.
+		protected virtual string Lines()
+		{
+			return "out " + outputs.ToString("X4") + " | inp " + inputs.ToString("X2");
+		}
+
+		// The parameters as last loaded.
+		protected virtual string Settings()
+		{
+			return "step rate " + StepRates[stepRate] + ", index prescaler " + prescale + ", THC dwell " + thcDwell + ", dereference on estop " + dereference;
+		}
+
+		protected string Status()
 		{
 			string[] pos = new string[6];
 			for (int n = 0; n < 6; n++)
@@ -354,9 +381,8 @@ namespace Controller
 				pos[n] = Math.Round(position[n]).ToString();
 			}
 			return "pos " + string.Join(" ", pos) + " | buffer " + blocks.Count + " | jog " + (jogAxis >= 0 ? "axis " + jogAxis : "off")
-				+ " | out " + outputs.ToString("X4") + " | inp " + inputs.ToString("X2") + " | spindle " + (spindle ? "on " + SpindleText() : "off")
-				+ " | program " + program + ", rewinds " + rewinds + " | step rate " + StepRates[stepRate] + ", index prescaler " + prescale
-				+ ", THC dwell " + thcDwell + ", dereference on estop " + dereference + " | estop " + estop + ", soft limit " + softLimit
+				+ " | " + Lines() + " | spindle " + (spindle ? "on " + SpindleText() : "off")
+				+ " | program " + program + ", rewinds " + rewinds + " | " + Settings() + " | estop " + estop + ", soft limit " + softLimit
 				+ ", hard limit " + hardLimit + ", home " + homeSwitch + ", probe " + probe + " | bad frames " + badFrames
 				+ ", refused blocks " + refusedBlocks;
 		}
