@@ -5,13 +5,8 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Windows.Forms;
 
-// The host's start entries and the driver for the controller on USB. The link is a byte stream
-// through the FTDI driver; every frame is answered by one reply frame:
-//   request [0xA5][code][n][n payload bytes][sum]   reply [0x5A][code][n][n payload bytes][sum]
-// where sum is the low byte of code + n + the payload bytes. Codes are USBout's: 1 stop, 2 load
-// parameters, 3 spindle on, 4 spindle off, 5 spindle speed, 6 end, 7 rewind, 8 program run,
-// 9 program not running, 10 probe end, 11 jog, 12 trajectory block, 20 status. Numbers are little
-// endian.
+// The host's start entries and the driver for the controller on USB, whose link, frames and
+// codes are in Module1.Link.cs.
 internal partial class Module1
 {
 	internal static unsafe void* Engine;
@@ -208,20 +203,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void OpenController()
 	{
-		void* handle;
-		IntPtr description = Marshal.StringToHGlobalAnsi("UC100");
-		uint status = FT_OpenEx((void*)description, 2u, &handle);
-		Marshal.FreeHGlobal(description);
-		if (status != 0)
+		if (!OpenLink("UC100"))
 		{
-			USBconnect = false;
 			return;
 		}
-		ftHandle = handle;
-		FT_SetTimeouts(ftHandle, 100u, 100u);
-		FT_SetLatencyTimer(ftHandle, 2);
-		FT_Purge(ftHandle, 3u);
-		USBconnect = true;
 		// The controller counts as there when it answers the parameters.
 		int failed = TxErr;
 		USBout(2);
@@ -255,141 +240,37 @@ internal partial class Module1
 		}
 	}
 
-	/// <summary>
-	/// Sends the controller the command of this code, built from the flags and settings, and takes
-	/// its reply. Status (20) first sends each command that a flag asks for and clears the flag.
-	/// </summary>
-	internal static unsafe void USBout(int code)
+	private const int StatusLength = 38;
+
+	private static void WriteParameters(BinaryWriter writer)
 	{
-		if (!USBconnect)
-		{
-			return;
-		}
-		MemoryStream payload = new MemoryStream();
-		BinaryWriter writer = new BinaryWriter(payload);
-		byte* planner = (byte*)MainPlanner;
-		switch (code)
-		{
-			case 2:
-				writer.Write((byte)MaxStepRate);
-				writer.Write((ushort)IndexPrescale);
-				writer.Write(THCDwellEnable);
-				writer.Write(DereferenceAxisOnEstop);
-				break;
-			case 3:
-				SpindleDir = *(int*)(planner + 1176604);
-				writer.Write((byte)SpindleDir);
-				writer.Write(*(double*)(planner + 1176624));
-				break;
-			case 5:
-				writer.Write(*(double*)(planner + 1176624));
-				break;
-			case 9:
-				writer.Write((byte)PRGNRUN);
-				break;
-			case 10:
-				writer.Write((byte)ProbeDecLoad);
-				break;
-			case 20:
-				TakeUpFlags();
-				if (!USBconnect)
-				{
-					return;
-				}
-				GetOut();
-				writer.Write((ushort)@out);
-				break;
-		}
-		byte[] reply = Exchange(code, payload.ToArray(), code == 20 ? 38 : 0);
-		if (reply == null || code != 20)
-		{
-			return;
-		}
-		BinaryReader status = new BinaryReader(new MemoryStream(reply));
+		writer.Write((byte)MaxStepRate);
+		writer.Write((ushort)IndexPrescale);
+		writer.Write(THCDwellEnable);
+		writer.Write(DereferenceAxisOnEstop);
+	}
+
+	private static void WriteStatusRequest(BinaryWriter writer)
+	{
+		GetOut();
+		writer.Write((ushort)@out);
+	}
+
+	// The status reply: the input word, the flags, the output state, then the figures.
+	private static void TakeStatus(BinaryReader status)
+	{
 		inp = status.ReadByte();
 		int flags = status.ReadByte();
 		OutState = status.ReadUInt16();
-		ZbuffT = status.ReadUInt16();
-		RxErr1 = status.ReadUInt16();
-		RxErr2 = status.ReadUInt16();
-		Time = status.ReadInt32();
-		Xp16 = status.ReadInt32();
-		Yp16 = status.ReadInt32();
-		Zp16 = status.ReadInt32();
-		Ap16 = status.ReadInt32();
-		Bp16 = status.ReadInt32();
-		Cp16 = status.ReadInt32();
-		Jog = (flags & 1) != 0;
-		Home = (flags & 2) != 0;
-		HRUN = (flags & 4) != 0;
-		SZLIMIT = (flags & 8) != 0;
-		HLIMIT = (flags & 16) != 0;
-		BackLash = (flags & 32) != 0;
-		ProbeJB = (flags & 64) != 0;
-		byte* engine = (byte*)Engine;
-		// The controller's estop raises the host's; the axes lose their reference if so set.
-		if ((flags & 128) != 0 && engine[166367] == 0)
-		{
-			engine[166367] = 1;
-			for (int axis = 0; axis < 6 && DereferenceAxisOnEstop; axis++)
-			{
-				engine[166553 + axis] = 0;
-			}
-		}
+		TakeFigures(status, flags, false);
 		GetInp();
 		OutCheck();
 	}
 
-	private static unsafe void TakeUpFlags()
+	static partial void TakeUpSpindleOnTemp()
 	{
-		if (Stop)
-		{
-			Stop = false;
-			// The points still in the host's ring are dropped with the controller's buffer.
-			*(int*)((byte*)Engine + 163844) = *(int*)((byte*)Engine + 163840);
-			USBout(1);
-		}
-		if (ParamLoad)
-		{
-			ParamLoad = false;
-			USBout(2);
-		}
-		if (SpindleOn || SpindleOnTemp)
-		{
-			SpindleOn = SpindleOnTemp = false;
-			USBout(3);
-		}
-		if (SpindleOff)
-		{
-			SpindleOff = false;
-			USBout(4);
-		}
-		if (SpindleSpeed)
-		{
-			SpindleSpeed = false;
-			USBout(5);
-		}
-		if (Rew)
-		{
-			Rew = false;
-			USBout(7);
-		}
-		if (PRGRUN)
-		{
-			PRGRUN = false;
-			USBout(8);
-		}
-		if (PRGNRUN != 0)
-		{
-			USBout(9);
-			PRGNRUN = 0;
-		}
-		if (ProbeEnd)
-		{
-			USBout(10);
-			ProbeEnd = false;
-			ProbeDecLoad = 0;
-		}
+		SpindleOn |= SpindleOnTemp;
+		SpindleOnTemp = false;
 	}
 
 	/// <summary>

@@ -25,24 +25,6 @@ public unsafe class DriverTests : IClassFixture<Controller>
 		Assert.True(Module1.USBconnect && Module1.UC100enable);
 	}
 
-	private static void Queue(params int[][] points)
-	{
-		int* write = (int*)(Plug.E + 163840);
-		foreach (int[] point in points)
-		{
-			Marshal6(point, (int*)(Plug.E + *write * 40));
-			*write = (*write + 1) % 4096;
-		}
-	}
-
-	private static void Marshal6(int[] point, int* slot)
-	{
-		for (int n = 0; n < 6; n++)
-		{
-			slot[n] = point[n];
-		}
-	}
-
 	[Fact]
 	public void StartLoadsTheSettingsIntoTheControllerAndReportsPinsItLacks()
 	{
@@ -68,7 +50,7 @@ public unsafe class DriverTests : IClassFixture<Controller>
 		input[0] = input[2] = 1;
 		input[1] = 11;
 		controller.Command("inp 1 1");
-		Queue(new[] { 10, 20, 30, 0, 0, 0 }, new[] { 40, -50, 60, 1, 2, 3 });
+		Plug.Queue(new[] { 10, 20, 30, 0, 0, 0 }, new[] { 40, -50, 60, 1, 2, 3 });
 		TELVATIX.MG.xyzDemoDialog.Show();
 		Module1.MyUpdate();
 		Assert.Equal(2, *(int*)(Plug.E + 163844));
@@ -115,7 +97,7 @@ public unsafe class DriverTests : IClassFixture<Controller>
 	public void DwellHoldsTheBlocksUntilItHasRunOut()
 	{
 		Start();
-		Queue(new[] { 5, 5, 5, 5, 5, 5 });
+		Plug.Queue(new[] { 5, 5, 5, 5, 5, 5 });
 		Module1.piDoDwell(0.5);
 		Module1.MyUpdate();
 		Assert.Equal(0, *(int*)(Plug.E + 163844));

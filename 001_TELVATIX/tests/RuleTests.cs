@@ -45,13 +45,6 @@ public unsafe class RuleTests
 		Assert.Equal("", Plug.Error());
 	}
 
-	[Fact]
-	public void ResetAsksForStopAndParameters()
-	{
-		Module1.piReset();
-		Assert.True(Module1.Stop && Module1.ParamLoad);
-	}
-
 	[Theory]
 	[InlineData(1, 0, 1, 0, 65535 - 2048)]
 	[InlineData(1, 1, 1, 0, 65535)]

@@ -1,12 +1,8 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
 
-// The driver for the controller on USB. Framing and codes are part 001's where the job is the same
-// (001_TELVATIX/src/Module1.Driver.cs): every request frame [0xA5][code][n][n payload bytes][sum] is
-// answered by one reply frame [0x5A][code][n][n payload bytes][sum], sum the low byte of code + n +
-// the payload bytes, numbers little endian; 1 stop, 3 spindle on, 4 spindle off, 5 spindle speed,
-// 6 end, 7 rewind, 8 program run, 9 program not running, 10 probe end, 11 jog, 12 trajectory block.
+// The driver for the controller on USB. Framing, codes and the commands the jobs share are part
+// 001's, in 001_TELVATIX/src/Module1.Link.cs, which this part compiles.
 // This part differs where its controller has more: 2 parameters (step rate, index prescaler), 21
 // board query (reply: MBNUM), and 20 status, whose request carries the output lines (three words,
 // bit n-1 for board output n as the *KonvOut tables number them), the override routing and four
@@ -21,20 +17,10 @@ internal partial class Module1
 	/// </summary>
 	internal static unsafe void OpenController()
 	{
-		void* handle;
-		IntPtr description = Marshal.StringToHGlobalAnsi("UC300");
-		uint status = FT_OpenEx((void*)description, 2u, &handle);
-		Marshal.FreeHGlobal(description);
-		if (status != 0)
+		if (!OpenLink("UC300"))
 		{
-			USBconnect = false;
 			return;
 		}
-		ftHandle = handle;
-		FT_SetTimeouts(ftHandle, 100u, 100u);
-		FT_SetLatencyTimer(ftHandle, 2);
-		FT_Purge(ftHandle, 3u);
-		USBconnect = true;
 		byte[] board = Exchange(21, new byte[0], 1);
 		USBconnect = USBconnect && board != null;
 		if (!USBconnect)
@@ -83,73 +69,32 @@ internal partial class Module1
 		}
 	}
 
-	/// <summary>
-	/// Sends the controller the command of this code, built from the flags and settings, and takes
-	/// its reply. Status (20) first sends each command that a flag asks for and clears the flag.
-	/// </summary>
-	internal static unsafe void USBout(int command)
+	private const int StatusLength = 57;
+
+	private static void WriteParameters(BinaryWriter writer)
 	{
-		if (!USBconnect)
+		writer.Write((byte)MaxStepRate);
+		writer.Write((ushort)IndexPrescale);
+	}
+
+	private static void WriteStatusRequest(BinaryWriter writer)
+	{
+		foreach (int word in GetOut())
 		{
-			return;
+			writer.Write((ushort)word);
 		}
-		MemoryStream payload = new MemoryStream();
-		BinaryWriter writer = new BinaryWriter(payload);
-		byte* planner = (byte*)MainPlanner;
-		switch (command)
+		writer.Write((byte)((SROIn ? 1 : 0) | (FROIn ? 2 : 0)));
+		foreach (int millivolts in AnalogOut())
 		{
-		case 2:
-			writer.Write((byte)MaxStepRate);
-			writer.Write((ushort)IndexPrescale);
-			break;
-		case 3:
-			SpindleDir = *(int*)(planner + 1176604);
-			writer.Write((byte)SpindleDir);
-			writer.Write(*(double*)(planner + 1176624));
-			break;
-		case 5:
-			writer.Write(*(double*)(planner + 1176624));
-			break;
-		case 9:
-			writer.Write((byte)PRGNRUN);
-			break;
-		case 10:
-			writer.Write((byte)ProbeDecLoad);
-			break;
-		case 20:
-			TakeUpFlags();
-			if (!USBconnect)
-			{
-				return;
-			}
-			foreach (int word in GetOut())
-			{
-				writer.Write((ushort)word);
-			}
-			writer.Write((byte)((SROIn ? 1 : 0) | (FROIn ? 2 : 0)));
-			foreach (int millivolts in AnalogOut())
-			{
-				writer.Write((ushort)millivolts);
-			}
-			break;
+			writer.Write((ushort)millivolts);
 		}
-		byte[] reply = Exchange(command, payload.ToArray(), command == 20 ? 57 : 0);
-		if (reply == null || command != 20)
-		{
-			return;
-		}
-		BinaryReader status = new BinaryReader(new MemoryStream(reply));
+	}
+
+	// The status reply: the flags, the figures, the input and output words, the analog inputs.
+	private static void TakeStatus(BinaryReader status)
+	{
 		int flags = status.ReadByte();
-		ZbuffT = status.ReadUInt16();
-		RxErr1 = status.ReadUInt16();
-		RxErr2 = status.ReadUInt16();
-		Time = status.ReadInt32();
-		Xp16 = status.ReadInt32();
-		Yp16 = status.ReadInt32();
-		Zp16 = status.ReadInt32();
-		Ap16 = status.ReadInt32();
-		Bp16 = status.ReadInt32();
-		Cp16 = status.ReadInt32();
+		TakeFigures(status, flags, true);
 		INPA = status.ReadUInt16();
 		INPB = status.ReadUInt16();
 		INPC = status.ReadUInt16();
@@ -157,23 +102,6 @@ internal partial class Module1
 		OutS1 = status.ReadUInt16();
 		OutS2 = status.ReadUInt16();
 		OutS3 = status.ReadUInt16();
-		Jog = (flags & 1) != 0;
-		Home = (flags & 2) != 0;
-		HRUN = (flags & 4) != 0;
-		SZLIMIT = (flags & 8) != 0;
-		HLIMIT = (flags & 16) != 0;
-		BackLash = (flags & 32) != 0;
-		ProbeJB = (flags & 64) != 0;
-		// The controller's estop raises the host's; the axes lose their reference if so set.
-		byte* engine = (byte*)Engine;
-		if ((flags & 128) != 0)
-		{
-			engine[166367] = 1;
-			for (int axis = 0; axis < 6 && DereferenceAxisOnEstop; axis++)
-			{
-				engine[166553 + axis] = 0;
-			}
-		}
 		int[] dros = { UserDROAnIn1, UserDROAnIn2, UserDROAnIn3, UserDROAnIn4 };
 		for (int channel = 0; channel < 4; channel++)
 		{
@@ -232,57 +160,5 @@ internal partial class Module1
 			}
 		}
 		return words;
-	}
-
-	private static unsafe void TakeUpFlags()
-	{
-		if (Stop)
-		{
-			Stop = false;
-			// The points still in the host's ring are dropped with the controller's buffer.
-			*(int*)((byte*)Engine + 163844) = *(int*)((byte*)Engine + 163840);
-			USBout(1);
-		}
-		if (ParamLoad)
-		{
-			ParamLoad = false;
-			USBout(2);
-		}
-		if (SpindleOn)
-		{
-			SpindleOn = false;
-			USBout(3);
-		}
-		if (SpindleOff)
-		{
-			SpindleOff = false;
-			USBout(4);
-		}
-		if (SpindleSpeed)
-		{
-			SpindleSpeed = false;
-			USBout(5);
-		}
-		if (Rew)
-		{
-			Rew = false;
-			USBout(7);
-		}
-		if (PRGRUN)
-		{
-			PRGRUN = false;
-			USBout(8);
-		}
-		if (PRGNRUN != 0)
-		{
-			USBout(9);
-			PRGNRUN = 0;
-		}
-		if (ProbeEnd)
-		{
-			USBout(10);
-			ProbeEnd = false;
-			ProbeDecLoad = 0;
-		}
 	}
 }

@@ -1,21 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using TELVATIX;
 using Xunit;
 
 // The driver's jobs with the controller stand-in on loopback, then the rules they rest on.
-public unsafe class DriverTests : IClassFixture<Controller002>, IDisposable
+public unsafe class DriverTests : IClassFixture<Controller>, IDisposable
 {
-	private readonly Controller002 controller;
+	private readonly Controller controller;
 	private readonly Dictionary<int, double> dros = new Dictionary<int, double>();
 
-	public DriverTests(Controller002 controller)
+	public DriverTests(Controller controller)
 	{
 		this.controller = controller;
 		Dispose();
@@ -48,19 +43,6 @@ public unsafe class DriverTests : IClassFixture<Controller002>, IDisposable
 		Module1.UpdateTimer.Stop();
 	}
 
-	private static void Queue(params int[][] points)
-	{
-		int* write = (int*)(Plug.E + 163840);
-		foreach (int[] point in points)
-		{
-			for (int n = 0; n < 6; n++)
-			{
-				((int*)(Plug.E + *write * 40))[n] = point[n];
-			}
-			*write = (*write + 1) % 4096;
-		}
-	}
-
 	[Fact]
 	public void StartLearnsTheBoardAndReportsAPinItLacks()
 	{
@@ -80,13 +62,13 @@ public unsafe class DriverTests : IClassFixture<Controller002>, IDisposable
 		Start();
 		Assert.True(Module1.USBconnect);
 		Assert.Equal(4, Module1.MBNUM);
-		Assert.Equal("Output 8 pin is not on the board", Plug.Error(out _));
+		Assert.Equal("Output 8 pin is not on the board", Plug.Error());
 		Plug.ErrorString(0);
 		input[1] = 2;
 		output[2] = 1;
 		Dispose();
 		Start();
-		Assert.Equal("Input 3 pin is not on the board", Plug.Error(out _));
+		Assert.Equal("Input 3 pin is not on the board", Plug.Error());
 	}
 
 	[Fact]
@@ -96,7 +78,7 @@ public unsafe class DriverTests : IClassFixture<Controller002>, IDisposable
 		byte* output = Plug.E + 165440 + 9 * 5;
 		output[0] = output[1] = output[2] = output[3] = output[4] = 1;
 		Start();
-		Queue(new[] { 10, 20, 30, 0, 0, 0 }, new[] { 40, -50, 60, 1, 2, 3 });
+		Plug.Queue(new[] { 10, 20, 30, 0, 0, 0 }, new[] { 40, -50, 60, 1, 2, 3 });
 		Module1.MyUpdate();
 		Assert.Equal(2, *(int*)(Plug.E + 163844));
 		Thread.Sleep(50);
@@ -138,7 +120,7 @@ public unsafe class DriverTests : IClassFixture<Controller002>, IDisposable
 	public void DwellHoldsTheBlocksUntilItHasRunOut()
 	{
 		Start();
-		Queue(new[] { 5, 5, 5, 5, 5, 5 });
+		Plug.Queue(new[] { 5, 5, 5, 5, 5, 5 });
 		Module1.piDoDwell(0.5);
 		Module1.MyUpdate();
 		Assert.Equal(0, *(int*)(Plug.E + 163844));
@@ -244,55 +226,5 @@ public unsafe class DriverTests : IClassFixture<Controller002>, IDisposable
 			Assert.Equal(i + 1, Module1.CommCheck(records[i / 2] * 256 + 47 + (i % 2 ^ swap)));
 		}
 		Assert.Equal(0, Module1.CommCheck(13 * 256 + 47));
-	}
-}
-
-// The controller stand-in for part 002, on a free port that the FTDI stand-in is pointed at.
-public sealed class Controller002 : IDisposable
-{
-	private readonly Process process;
-	internal readonly StringBuilder Log = new StringBuilder();
-	internal readonly string Port;
-
-	public Controller002()
-	{
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		Port = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
-		probe.Stop();
-		string exe = Path.Combine(Path.GetDirectoryName(typeof(Controller002).Assembly.Location), "Controller.exe");
-		process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 002 " + Port) { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
-		process.StandardOutput.ReadLine();
-		Environment.SetEnvironmentVariable("FTD2XX_PORT", Port);
-		for (int tries = 0; ; tries++)
-		{
-			try
-			{
-				new TcpClient("127.0.0.1", int.Parse(Port)).Close();
-				break;
-			}
-			catch (SocketException) when (tries < 50)
-			{
-				Thread.Sleep(100);
-			}
-		}
-	}
-
-	// A typed command; returns its answer, keeping the controller's log lines before it in Log.
-	internal string Command(string line)
-	{
-		process.StandardInput.WriteLine(line);
-		string answer;
-		while ((answer = process.StandardOutput.ReadLine()).StartsWith("002 <"))
-		{
-			Log.AppendLine(answer);
-		}
-		return answer;
-	}
-
-	public void Dispose()
-	{
-		process.Kill();
-		process.Dispose();
 	}
 }

@@ -1,18 +1,10 @@
 using System;
-using System.Runtime.InteropServices;
-using System.Windows.Forms;
 
-// Test helpers: the host's two blocks and error string, Module1's state set back, message boxes.
-internal static unsafe class Plug
+// Test helpers: Module1's state set back and the part started as the host starts it; the blocks, the
+// error string, the message boxes and the controller stand-in are in
+// 001_TELVATIX/tests/StandIns.cs, which this project compiles.
+public abstract unsafe partial class Plug
 {
-	internal static readonly IntPtr Engine = Marshal.AllocHGlobal(196608);
-	internal static readonly IntPtr Planner = Marshal.AllocHGlobal(2800000);
-	private static readonly byte[] Zero = new byte[2800000];
-
-	internal static byte* E => (byte*)Engine;
-
-	internal static byte* P => (byte*)Planner;
-
 	// Module1's flags and words back to zero, the blocks zeroed and handed to Module1.
 	internal static void Reset()
 	{
@@ -24,8 +16,7 @@ internal static unsafe class Plug
 		Array.Clear(Module1.Negate, 0, 64);
 		Array.Clear(Module1.InputFunction, 0, 64);
 		Array.Clear(Module1.InputWasActive, 0, 64);
-		Marshal.Copy(Zero, 0, Engine, 196608);
-		Marshal.Copy(Zero, 0, Planner, 2800000);
+		ZeroBlocks();
 		Module1.Engine = Engine;
 		Module1.MainPlanner = Planner;
 	}
@@ -36,47 +27,5 @@ internal static unsafe class Plug
 		if (TELVATIX.MG.ISOBOB == null)
 			Module1.piInitControl(Engine, Planner, n => 0, (n, v) => { });
 		Reset();
-	}
-
-	// The error string as the host makes it: a 16-byte header (length, capacity, references at 4,
-	// 8 and 12) before the characters, whose address the slot at MainPlanner+1161996 holds.
-	internal static void ErrorString(int capacity)
-	{
-		byte* header = (byte*)Marshal.AllocHGlobal(17 + capacity);
-		*(int*)(header + 4) = 0;
-		*(int*)(header + 8) = capacity;
-		*(int*)(header + 12) = 1;
-		header[16] = 0;
-		*(IntPtr*)(P + 1161996) = (IntPtr)(header + 16);
-	}
-
-	internal static string Error(out int length)
-	{
-		sbyte* text = *(sbyte**)(P + 1161996);
-		length = *(int*)((byte*)text - 12);
-		return new string(text);
-	}
-
-	// Runs the call while a timer closes the message boxes it opens; returns how many it closed.
-	internal static int ClosingMessageBoxes(Action call)
-	{
-		int closed = 0;
-		Timer closer = new Timer { Interval = 100 };
-		closer.Tick += (sender, e) =>
-		{
-			foreach (Form form in Application.OpenForms)
-			{
-				if (form.Modal)
-				{
-					form.Close();
-					closed++;
-					return;
-				}
-			}
-		};
-		closer.Start();
-		call();
-		closer.Dispose();
-		return closed;
 	}
 }

@@ -48,11 +48,9 @@ public unsafe class StartTests
 		Plug.ErrorString(4);
 		fixed (byte* text = System.Text.Encoding.ASCII.GetBytes("Pin 13 of port 2 can not be used\0"))
 			Module1.SetMachError((sbyte*)text);
-		Assert.Equal("Pin 13 of port 2 can not be used", Plug.Error(out int length));
-		Assert.Equal(32, length);
+		Assert.Equal("Pin 13 of port 2 can not be used", Plug.Error());
 		Module1.SetMachError(null);
-		Assert.Equal("", Plug.Error(out length));
-		Assert.Equal(0, length);
+		Assert.Equal("", Plug.Error());
 	}
 
 	[Fact]

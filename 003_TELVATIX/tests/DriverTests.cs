@@ -57,10 +57,7 @@ public unsafe class DriverTests : Plug
 		E[165442 + 35] = 1;
 		Say("input 1 13 1");
 		Say("outset 1 2");
-		int* ring = (int*)E;
-		for (int axis = 0; axis < 6; axis++)
-			ring[axis] = 100 * (axis + 1);
-		*(int*)(E + 163840) = 1;
+		Queue(new[] { 100, 200, 300, 400, 500, 600 });
 		Update(0);
 		Update(100);
 		Assert.Equal(1, E[164596]);

@@ -1,5 +1,5 @@
 // Stand-in for part 001's motion controller on USB (a device that can't be had here). It speaks
-// the part's protocol (001_TELVATIX/src/Module1.Driver.cs) over the bytes that the FTDI stand-in
+// the part's protocol (001_TELVATIX/src/Module1.Link.cs) over the bytes that the FTDI stand-in
 // relays: request [0xA5][code][n][payload][sum], reply [0x5A][code][n][payload][sum]. Its state
 // is computed from what it is sent: blocks queue and run at most one a millisecond, slower when
 // the largest axis move needs more time at the loaded step rate; jogs move their axis; outputs
