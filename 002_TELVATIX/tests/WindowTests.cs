@@ -9,11 +9,11 @@ using Xunit;
 // input-function grid.
 public unsafe class WindowTests : IDisposable
 {
-	private static Form[] Windows => new Form[] { MG.xyzDemoDialog, MG.UC300stepperio, MG.UC3005lpt, MG.MK44A, MG.ISOBOB };
+	internal static Form[] Windows => new Form[] { MG.xyzDemoDialog, MG.UC300stepperio, MG.UC3005lpt, MG.MK44A, MG.ISOBOB };
 
-	private static Form Window(int board) => board == 5 ? MG.UC300stepperio : board == 10 ? MG.UC3005lpt : board == 4 ? MG.MK44A : board == 6 ? (Form)MG.ISOBOB : MG.xyzDemoDialog;
+	internal static Form Window(int board) => board == 5 ? MG.UC300stepperio : board == 10 ? MG.UC3005lpt : board == 4 ? MG.MK44A : board == 6 ? (Form)MG.ISOBOB : MG.xyzDemoDialog;
 
-	private static T Control<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+	internal static T Control<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
 
 	public static TheoryData<int> Boards => new TheoryData<int> { 5, 10, 4, 6, 0 };
 
