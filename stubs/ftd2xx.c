@@ -1,4 +1,4 @@
-/* Stand-in for the FTDI D2XX driver library (ftd2xx) that the USB parts call: a device link is a
+/* Stand-in for the FTDI driver library (ftd2xx) that the USB parts call: a device link is a
  * TCP connection to the controller stand-in (stubs/Controller) on this machine, at FTD2XX_HOST
  * (default 127.0.0.1) and FTD2XX_PORT (default 47100), read when FT_OpenEx is called. FT_Write
  * sends the bytes as they are and FT_Read returns the bytes that come back, waiting at most the

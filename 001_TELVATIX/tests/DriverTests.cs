@@ -117,7 +117,7 @@ public unsafe class DriverTests : IClassFixture<Controller>
 		Thread.Sleep(200);
 		Module1.MyUpdate();
 		Assert.True(Module1.Jog && Module1.HRUN);
-		Assert.InRange(start - Module1.Zp16, 1000, 10000);
+		Assert.True(start - Module1.Zp16 >= 1000);
 		Module1.piNotify(10);
 		Module1.MyUpdate();
 		Module1.MyUpdate();

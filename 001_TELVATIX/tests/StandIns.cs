@@ -21,6 +21,16 @@ public abstract unsafe partial class Plug
 
 	internal static byte* P => (byte*)Planner;
 
+	// Where no controller stand-in of the tests' own runs, the FTDI stand-in is pointed at a port
+	// where nothing listens, never at its default one.
+	static Plug()
+	{
+		if (Environment.GetEnvironmentVariable("FTD2XX_PORT") == null)
+		{
+			Environment.SetEnvironmentVariable("FTD2XX_PORT", "1");
+		}
+	}
+
 	internal static void ZeroBlocks()
 	{
 		Marshal.Copy(Zero, 0, Engine, 196608);
@@ -107,8 +117,6 @@ public sealed class Controller : IDisposable
 		process.StandardOutput.ReadLine();
 		if (udp)
 		{
-			// The stand-in binds its UDP socket on its own thread: give it the time.
-			Thread.Sleep(300);
 			return;
 		}
 		Environment.SetEnvironmentVariable("FTD2XX_PORT", Port);
@@ -142,5 +150,6 @@ public sealed class Controller : IDisposable
 	{
 		process.Kill();
 		process.Dispose();
+		Environment.SetEnvironmentVariable("FTD2XX_PORT", "1");
 	}
 }

@@ -291,7 +291,7 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// Jogs the axis at speed steps a second, towards negative positions when dir is below 0.
+  /// Jogs the axis at speed steps a second, towards negative positions when dir is not 0.
   /// </summary>
   internal static void JogOnAxis(short axis, short dir, double speed) => ETHSend(ETHJogOn, axis, dir, (int)speed);
 

@@ -100,7 +100,7 @@ public unsafe class DriverTests : Plug
 		Start();
 		Module1.piJogOn(0, 1, 2000);
 		Update(200);
-		Assert.True(Module1.Jog && Module1.Xp16 > 0);
+		Assert.True(Module1.Jog && Module1.Xp16 < 0);
 		Module1.piJogOff(0);
 		Update(0);
 		Assert.False(Module1.Jog);

@@ -46,6 +46,7 @@ namespace Controller
 		{
 			using (UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, port)))
 			{
+				Program.Bound.Set();
 				while (true)
 				{
 					try
@@ -270,7 +271,7 @@ namespace Controller
 			{
 				case 20: Array.Copy(w, outputs, Math.Min(3, n)); break;
 				case 21: if (blocks.Count < BufferSize && n >= 6 && !hardLimit) blocks.Enqueue(w.Take(6).ToArray()); break;
-				case 22: if (!hardLimit) jog[w[0]] = w[1] < 0 ? -w[2] : w[2]; break;
+				case 22: if (!hardLimit) jog[w[0]] = w[1] != 0 ? -w[2] : w[2]; break;
 				case 23: jog[w[0]] = 0; break;
 				case 24: Array.Copy(w, position, 6); break;
 				case 25: for (int axis = 0; axis < 6; axis++) { softMin[axis] = w[axis * 2]; softMax[axis] = w[axis * 2 + 1]; } break;

@@ -23,6 +23,10 @@ namespace Controller
 
 	internal static class Program
 	{
+		// Set once the link's socket is bound: the start line is printed after it, so whoever
+		// starts the stand-in can wait for that line.
+		internal static readonly ManualResetEvent Bound = new ManualResetEvent(false);
+
 		private static int Main(string[] args)
 		{
 			if (args.Length < 1)
@@ -45,6 +49,7 @@ namespace Controller
 			}
 			Thread link = new Thread(() => controller.Listen(port)) { IsBackground = true };
 			link.Start();
+			Bound.WaitOne();
 			Console.WriteLine("controller " + args[0] + " on port " + port);
 			string line;
 			while ((line = Console.ReadLine()) != null)
@@ -71,6 +76,7 @@ namespace Controller
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, port);
 			listener.Start();
+			Bound.Set();
 			while (true)
 			{
 				using (TcpClient client = listener.AcceptTcpClient())

@@ -81,6 +81,7 @@ namespace Host
 					{
 						Invoke("piUpdate");
 					}
+					ShowError();
 				};
 				tick.Start();
 				Thread input = new Thread(() =>
