@@ -28,13 +28,13 @@ internal partial class Module1
 	internal static Progress.State languageInitState;
 
 	[FixedAddressValueType]
-	internal static bool nativeInitialized;
+	internal static bool isDefaultDomainInitialized;
 
 	[FixedAddressValueType]
 	internal static Progress.State appDomainInitState;
 
 	[FixedAddressValueType]
-	internal static int appDomainInitialized;
+	internal static int moduleInitialized;
 
 	[FixedAddressValueType]
 	internal static Progress.State nativeInitState;
@@ -409,7 +409,7 @@ internal partial class Module1
 	internal static bool NeedsUninitialize()
 	{
 		int i;
-		if ((jc() && !cx) || (jd() && !cz && __native_startup_state == default(__enative_startup_state)))
+		if ((HasManagedInitializers() && !managedInitialized) || (HasNativeInitializers() && !nativeInitialized && __native_startup_state == default(__enative_startup_state)))
 		{
 			i = 1;
 		}
@@ -422,7 +422,7 @@ internal partial class Module1
 
 	internal static void ResetAppDomainInitialized()
 	{
-		appDomainInitialized = 0;
+		moduleInitialized = 0;
 	}
 
 	internal static void ResetDomainUnloaded()
@@ -432,7 +432,7 @@ internal partial class Module1
 
 	internal static void ResetNativeInitialized()
 	{
-		nativeInitialized = false;
+		isDefaultDomainInitialized = false;
 	}
 
 	internal static void ResetNativeInitState()
@@ -458,7 +458,7 @@ internal partial class Module1
 	internal unsafe static void InitializeDefaultDomain(LanguageSupport* e)
 	{
 		SetMessage((c*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-		jf();
+		InitializeDefaultDomainCore();
 	}
 
 	[DebuggerStepThrough]
@@ -475,20 +475,20 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Runs the exit callbacks. _cexit and the startup-state reset happen only when dd is set, and
-	/// dd is then cleared so that part runs once.
+	/// Runs the exit callbacks. _cexit and the startup-state reset happen only when nativeStarted is set, and
+	/// nativeStarted is then cleared so that part runs once.
 	/// </summary>
 	internal unsafe static int NativeExitCallback(void* cookie)
 	{
 		_exit_callback();
-		cx = false;
-		if (dd)
+		managedInitialized = false;
+		if (nativeStarted)
 		{
 			_cexit();
 			__native_startup_state = default(__enative_startup_state);
-			dd = false;
+			nativeStarted = false;
 		}
-		cz = false;
+		nativeInitialized = false;
 		return 0;
 	}
 
@@ -498,15 +498,15 @@ internal partial class Module1
 	{
 		// Both conditions together run the body once per domain: Exchange sets the flag, and only
 		// the first caller sees the old value 0.
-		if (appDomainInitialized != 0 && Interlocked.Exchange(ref domainUnloaded, 1) == 0)
+		if (moduleInitialized != 0 && Interlocked.Exchange(ref domainUnloaded, 1) == 0)
 		{
-			// The count is read before the callbacks so that the final cleanup jw runs only for
+			// The count is read before the callbacks so that the final cleanup CleanupLastAppDomain runs only for
 			// the last reference.
-			bool e = Interlocked.Decrement(ref da) == 0;
+			bool e = Interlocked.Decrement(ref appDomainCount) == 0;
 			_app_exit_callback();
 			if ((e))
 			{
-				jw();
+				CleanupLastAppDomain();
 			}
 		}
 	}
@@ -517,11 +517,11 @@ internal partial class Module1
 	{
 		try
 		{
-			bool lastReference = Interlocked.Decrement(ref da) == 0;
+			bool lastReference = Interlocked.Decrement(ref appDomainCount) == 0;
 			RunAppExitCallback();
 			if (lastReference)
 			{
-				jw();
+				CleanupLastAppDomain();
 			}
 		}
 		catch (Exception exception)
@@ -535,12 +535,12 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Increments da inside a finally block so the count and i cannot get out of step on an
+	/// Increments appDomainCount inside a finally block so the count and i cannot get out of step on an
 	/// asynchronous abort. Cleanup then undoes only an increment that actually happened.
 	/// </summary>
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void InitializeModule(LanguageSupport* e)
+	internal unsafe static void Initialize(LanguageSupport* e)
 	{
 		bool i = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
@@ -553,10 +553,10 @@ internal partial class Module1
 			}
 			finally
 			{
-				Interlocked.Increment(ref da);
+				Interlocked.Increment(ref appDomainCount);
 				i = true;
 			}
-			jt(e);
+			InitializeModule(e);
 		}
 		catch (Exception exception)
 		{
@@ -645,7 +645,7 @@ internal partial class Module1
 	internal static bool IsLockCreated()
 	{
 		int i;
-		if (ki() == null)
+		if (GetLock() == null)
 		{
 			i = 0;
 		}
@@ -667,7 +667,7 @@ internal partial class Module1
 		{
 			object @object = new object();
 			lockHandle = null;
-			kh(@object);
+			SetLock(@object);
 			lockReferenceCount = 0;
 		}
 		lockReferenceCount = lockReferenceCount + 1;
@@ -680,7 +680,7 @@ internal partial class Module1
 		bool i = false;
 		if (IsLockCreated())
 		{
-			Monitor.Enter(ki());
+			Monitor.Enter(GetLock());
 			i = true;
 		}
 		return (i);
@@ -693,7 +693,7 @@ internal partial class Module1
 		bool i = false;
 		if (IsLockCreated())
 		{
-			Monitor.Exit(ki());
+			Monitor.Exit(GetLock());
 			i = true;
 		}
 		return (i);
@@ -708,7 +708,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The lock is released through kj when the count reaches 0. Every InitializeLock must be
+	/// The lock is released through DestroyLock when the count reaches 0. Every InitializeLock must be
 	/// matched by one ReleaseLock.
 	/// </summary>
 	[DebuggerStepThrough]
@@ -717,7 +717,7 @@ internal partial class Module1
 		lockReferenceCount = lockReferenceCount - 1;
 		if (lockReferenceCount == 0)
 		{
-			kj();
+			DestroyLock();
 		}
 	}
 
@@ -728,12 +728,12 @@ internal partial class Module1
 		int s = 0;
 		if (InitializeLock() == i)
 		{
-			// 128 bytes hold 32 four-byte function pointers, which matches the list size of 32.
+			// 32 pointer-sized slots, which matches the list size of 32.
 			// The begin and end pointers start equal, meaning the list is empty.
-			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			dl = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
-			dm = dl;
-			dk = 32u;
+			IntPtr intPtr = Marshal.AllocHGlobal(32 * IntPtr.Size);
+			onExitBegin = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+			onExitEnd = onExitBegin;
+			exitListSize = 32u;
 			s = 1;
 		}
 		return (s);
@@ -785,7 +785,7 @@ internal partial class Module1
 
 	internal unsafe static void RegisterExitHandler()
 	{
-		_atexit_m((delegate*<void>)(&ky));
+		_atexit_m((delegate*<void>)(&ExitHandler));
 	}
 
 	/// <summary>

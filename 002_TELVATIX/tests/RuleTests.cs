@@ -69,6 +69,7 @@ public unsafe class RuleTests : IDisposable
 		for (int i = 0; i < fields.Length; i++)
 		{
 			TextBox box = WindowTests.Control<TextBox>(form, "textBox" + (i + 2));
+			box.Text = ""; // text another test left in it would fire no change
 			foreach (string text in new[] { "1000", "999", "2255", "2256", "1000", "", "2255", "1x00" })
 			{
 				box.Text = text;

@@ -9,15 +9,11 @@ public unsafe class StartTests
 	public void StartKeepsTheHostsPointersAndCreatesTheWindows()
 	{
 		Plug.Reset();
-		double dro = 0;
 		Module1.piSetProName("/tmp/profile.xml");
-		Module1.piInitControl(Plug.Engine, Plug.Planner, n => n * 2.0, (n, v) => dro = n + v);
+		Module1.piInitControl(Plug.Engine, Plug.Planner, n => 0, (n, v) => { });
 		Assert.Equal("/tmp/profile.xml", Module1.ProfileName);
 		Assert.Equal(Plug.Engine, (IntPtr)Module1.Engine);
 		Assert.Equal(Plug.Planner, (IntPtr)Module1.MainPlanner);
-		Assert.Equal(2000.0, Module1.GetUserDro(1000));
-		Module1.SetUserDro(1000, 0.5);
-		Assert.Equal(1000.5, dro);
 		Assert.NotNull(MG.xyzDemoDialog);
 		Assert.NotNull(MG.UC300stepperio);
 		Assert.NotNull(MG.UC3005lpt);

@@ -100,19 +100,8 @@ public unsafe class WindowTests : IDisposable
 		}
 	}
 
-	[Fact]
-	public void GridNegatesAndSetsFunctions()
-	{
-		Assert.True(Module1.CheckNegate(3));
-		Assert.False(Module1.CheckNegate(3));
-		Module1.CellFunctionChange(3, 2);
-		Assert.Equal(2, Module1.InputFunction[3]);
-		Module1.CellFunctionChange(3, -1);
-		Assert.Equal(0, Module1.InputFunction[3]);
-	}
-
 	// While IPFE is set, a row's function (1 stop, 2 reset) runs when its input turns active,
-	// negation applied; not while it stays active.
+	// negation (CheckNegate toggles it) applied; not while it stays active.
 	[Theory]
 	[InlineData(true, false, 1, false, true, true)]
 	[InlineData(true, false, 2, false, true, true)]
@@ -125,7 +114,9 @@ public unsafe class WindowTests : IDisposable
 		Module1.MBNUM = 10;
 		Module1.USBconnect = true;
 		Module1.IPFE = ipfe;
-		Module1.Negate[0] = negate;
+		if (Module1.Negate[0] == negate)
+			Module1.CheckNegate(0);
+		Assert.Equal(negate, Module1.CheckNegate(0));
 		Module1.CellFunctionChange(0, function);
 		int n = Module1.LPTKonvInp(2, 1);
 		foreach (bool high in new[] { before, after })

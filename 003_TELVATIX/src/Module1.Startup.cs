@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using CrtImplementationDetails;
 
 // The module start-up state and calls that the compiler made for the C++ runtime. No job runs
-// them: they are given the plainest bodies their names imply.
+// them: they are given the plainest bodies their names imply. Part 002 compiles this file too.
 internal partial class Module1
 {
   internal static uint __native_dllmain_reason = uint.MaxValue;
@@ -38,14 +38,20 @@ internal partial class Module1
     moduleInitialized = 1;
   }
 
-  internal static void CleanupLastAppDomain() => DestroyLock();
+  internal static void CleanupLastAppDomain() => _exit_callback();
 
-  internal static void _app_exit_callback()
+  // Runs the app domain's exit list, last registered first.
+  internal static unsafe void _app_exit_callback()
   {
+    for (delegate*<void>* p = __onexitend_app_domain; p > __onexitbegin_app_domain;)
+      (*--p)();
   }
 
-  internal static void _exit_callback()
+  // Runs the module's exit list, last registered first.
+  internal static unsafe void _exit_callback()
   {
+    for (delegate*<void>* p = onExitEnd; p > onExitBegin;)
+      (*--p)();
   }
 
   internal static void ExitHandler()
@@ -53,12 +59,12 @@ internal partial class Module1
   }
 
   /// <summary>
-  /// Adds the function to the exit list that _initatexit_m made (exitListSize slots of 4 bytes);
-  /// 0 when it was added.
+  /// Adds the function to the exit list that _initatexit_m made (exitListSize slots) while it has
+  /// room; 0 when it was added.
   /// </summary>
   internal static unsafe int _atexit_m(delegate*<void> function)
   {
-    if (onExitEnd == null || (byte*)(onExitEnd + 1) > (byte*)onExitBegin + exitListSize * 4)
+    if (onExitEnd == null || onExitEnd - onExitBegin >= exitListSize)
       return -1;
     *onExitEnd++ = function;
     return 0;

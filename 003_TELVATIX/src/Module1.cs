@@ -840,9 +840,9 @@ internal partial class Module1
     int result = 0;
     if (InitializeLock() == expected)
     {
-      // 128 bytes holds 32 entries of 4 bytes. The pointer is stored encoded and starts out with
+      // The list holds 32 function pointers. The pointer is stored encoded and starts out with
       // begin equal to end, meaning the list is empty.
-      IntPtr memory = Marshal.AllocHGlobal(128);
+      IntPtr memory = Marshal.AllocHGlobal(32 * IntPtr.Size);
       onExitBegin = (delegate*<void>*)_encode_pointer(memory.ToPointer());
       onExitEnd = onExitBegin;
       exitListSize = 32U;
