@@ -266,4 +266,10 @@ internal partial class Module1
 		BitConverter.GetBytes((float)speed).CopyTo(jog, 2);
 		Exchange(11, jog, 0);
 	}
+
+	// The host ends a jog through this entry: the jog command with speed 0 stops the axis.
+	internal static void piJogOff(short axis)
+	{
+		JogOnAxis(axis, 0, 0);
+	}
 }

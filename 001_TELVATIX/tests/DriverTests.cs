@@ -118,10 +118,13 @@ public unsafe class DriverTests : IClassFixture<Controller>
 		Module1.MyUpdate();
 		Assert.True(Module1.Jog && Module1.HRUN);
 		Assert.True(start - Module1.Zp16 >= 1000);
-		Module1.piNotify(10);
+		Module1.piJogOff(2);
 		Module1.MyUpdate();
+		int stopped = Module1.Zp16;
+		Thread.Sleep(100);
 		Module1.MyUpdate();
 		Assert.False(Module1.Jog);
+		Assert.Equal(stopped, Module1.Zp16);
 	}
 
 	[Fact]

@@ -106,6 +106,13 @@ public unsafe class DriverTests : IClassFixture<Controller>, IDisposable
 		Thread.Sleep(200);
 		Module1.MyUpdate();
 		Assert.True(Module1.Jog && Module1.HRUN && Module1.Zp16 < -1000);
+		Module1.piJogOff(2);
+		Module1.MyUpdate();
+		int stopped = Module1.Zp16;
+		Thread.Sleep(100);
+		Module1.MyUpdate();
+		Assert.False(Module1.Jog);
+		Assert.Equal(stopped, Module1.Zp16);
 		controller.Command("status");
 		string log = controller.Log.ToString();
 		foreach (string sent in new[] { "spindle on ccw 50%", "spindle off", "rewind", "stop", "program not running 20", "jog axis 2 dir 1" })
