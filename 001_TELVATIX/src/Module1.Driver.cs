@@ -272,14 +272,4 @@ internal partial class Module1
 		SpindleOn |= SpindleOnTemp;
 		SpindleOnTemp = false;
 	}
-
-	/// <summary>
-	/// Sets input record x from a bit of the controller's input word, honouring its negation byte.
-	/// </summary>
-	internal static unsafe void SetInp(int x, int i)
-	{
-		byte* signal = (byte*)Engine + x * 16;
-		bool negated = signal[164595] != 0;
-		signal[164596] = (byte)((i != 0) != negated ? 1 : 0);
-	}
 }

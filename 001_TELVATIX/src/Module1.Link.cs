@@ -161,6 +161,17 @@ internal partial class Module1
 		}
 	}
 
+	/// <summary>
+	/// Sets input record x from a line of the controller's input words (i nonzero while it is
+	/// high), honouring its negation byte.
+	/// </summary>
+	internal static unsafe void SetInp(int x, int i)
+	{
+		byte* signal = (byte*)Engine + x * 16;
+		bool negated = signal[164595] != 0;
+		signal[164596] = (byte)((i != 0) != negated ? 1 : 0);
+	}
+
 	internal static unsafe void MachError(string message)
 	{
 		IntPtr text = Marshal.StringToHGlobalAnsi(message);

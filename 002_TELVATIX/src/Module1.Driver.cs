@@ -69,6 +69,41 @@ internal partial class Module1
 		}
 	}
 
+	/// <summary>
+	/// The board's input number for a pin, by MBNUM (the plain board numbers its inputs by pin).
+	/// </summary>
+	internal static int BoardInp(int pin, int port)
+	{
+		switch (MBNUM)
+		{
+		case 4:
+			return MK44KonvInp(pin, port);
+		case 5:
+			return StepperKonvInp(pin);
+		case 6:
+			return ISOBOBKonvInp(pin, port);
+		case 10:
+			return LPTKonvInp(pin, port);
+		default:
+			return pin;
+		}
+	}
+
+	/// <summary>
+	/// Sets each enabled input record of the host from the board input its pin and port give.
+	/// </summary>
+	internal static unsafe void GetInp()
+	{
+		byte* record = (byte*)Engine + 164592;
+		for (int input = 0; input < 52; input++, record += 16)
+		{
+			if (record[0] != 0)
+			{
+				SetInp(input, LineHigh(BoardInp(record[1], record[2]), INPA, INPB, INPC, INPD) ? 1 : 0);
+			}
+		}
+	}
+
 	private const int StatusLength = 57;
 
 	private static void WriteParameters(BinaryWriter writer)
@@ -102,6 +137,7 @@ internal partial class Module1
 		OutS1 = status.ReadUInt16();
 		OutS2 = status.ReadUInt16();
 		OutS3 = status.ReadUInt16();
+		GetInp();
 		int[] dros = { UserDROAnIn1, UserDROAnIn2, UserDROAnIn3, UserDROAnIn4 };
 		for (int channel = 0; channel < 4; channel++)
 		{

@@ -77,6 +77,11 @@ public unsafe class DriverTests : IClassFixture<Controller>, IDisposable
 		controller.Command("inp 20 1");
 		byte* output = Plug.E + 165440 + 9 * 5;
 		output[0] = output[1] = output[2] = output[3] = output[4] = 1;
+		// Input records 0 and 1 on port 5 pin 11, board input 20; record 1 negated.
+		byte* input = Plug.E + 164592;
+		input[0] = input[16] = input[19] = 1;
+		input[17] = input[1] = 11;
+		input[18] = input[2] = 5;
 		Start();
 		Plug.Queue(new[] { 10, 20, 30, 0, 0, 0 }, new[] { 40, -50, 60, 1, 2, 3 });
 		Module1.MyUpdate();
@@ -85,6 +90,7 @@ public unsafe class DriverTests : IClassFixture<Controller>, IDisposable
 		Module1.MyUpdate();
 		Assert.Equal(new[] { 40, -50, 60, 1, 2, 3 }, new[] { Module1.Xp16, Module1.Yp16, Module1.Zp16, Module1.Ap16, Module1.Bp16, Module1.Cp16 });
 		Assert.Equal(new[] { 0, 8, 0, 0, 0, 0, 8 }, new[] { Module1.INPA, Module1.INPB, Module1.INPC, Module1.INPD, Module1.OutS1, Module1.OutS2, Module1.OutS3 });
+		Assert.Equal(new byte[] { 1, 0 }, new[] { input[4], input[20] });
 		Assert.Contains("out 0000 0000 0008", controller.Command("inp 20 0"));
 		Assert.Equal(0, Module1.ZbuffT + Module1.TxErr);
 	}

@@ -40,7 +40,8 @@ public unsafe class WindowTests : IDisposable
 		Assert.False(Window(board).IsDisposed);
 	}
 
-	// Each window's step rate, prescaler and first DRO box reach Module1's functions for it.
+	// Each window's step rate, prescaler, first DRO box and spindle override box (where it has one)
+	// reach Module1's functions for it.
 	[Theory]
 	[MemberData(nameof(Boards))]
 	public void WiredHandlersReachModule1(int board)
@@ -59,6 +60,12 @@ public unsafe class WindowTests : IDisposable
 		dro.Text = "15x";
 		Assert.Equal(0, Module1.UserDROAnIn1);
 		Assert.Equal(Color.Red, dro.BackColor);
+		if (form.Controls.Find("checkBox1", true).SingleOrDefault() is CheckBox analog)
+		{
+			Module1.SROIn = false;
+			analog.Checked = true;
+			Assert.True(Module1.SROIn && !dro.Enabled);
+		}
 	}
 
 	// An output and an input lamp follow their bit ((n-1)%16 of word (n-1)/16, n from the board's

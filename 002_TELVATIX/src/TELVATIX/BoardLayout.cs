@@ -149,7 +149,8 @@ namespace TELVATIX
 			{
 				string channel = i < droBoxes / 2 ? "Analog in " + (i + 1) : "Analog out " + (i + 1 - droBoxes / 2);
 				Put(pages[3], Get<TextBox>(form, "textBox" + (i + 2)), channel + " DRO", 8, 90 + i * 26, 60);
-				if (Has(form, "comboBox" + (i + 2)))
+				// A unit box for channels 1 and 2; channels 3 and 4 take their units.
+				if (Has(form, "comboBox" + (i + 2)) && i % (droBoxes / 2) < 2)
 					Put(pages[3], Get<ComboBox>(form, "comboBox" + (i + 2)), null, 190, 90 + i * 26, 90).Items.AddRange(new object[] { "Volt", "Percent" });
 			}
 
