@@ -202,10 +202,11 @@ internal partial class Module1
 			{
 				continue;
 			}
-			bool negated = signal[3] != 0 && engine[166367] == 0;
-			// When the signal is negated the pin counts as active while its state byte is zero,
-			// and a raised estop flag turns negation off.
-			bool active = negated ? signal[2] == 0 : signal[2] != 0;
+			// signal[2] is the negation byte and signal[3] the state byte, as SetOut reads them.
+			// A set state counts only while the estop flag is clear; the negation byte flips the
+			// result, so under estop every output falls back to its idle level.
+			bool asserted = signal[3] != 0 && engine[166367] == 0;
+			bool active = asserted ? signal[2] == 0 : signal[2] != 0;
 			if (active)
 			{
 				// Outputs are active low: every pin bit starts set at 65535, and each active
@@ -306,10 +307,10 @@ internal partial class Module1
 		}
 
 		bool idle = *(int*)(engine + 166492) == 0;
-		// This runs after the connection state has been applied, so while work is queued these
-		// controls stay disabled even when the controller is connected.
-		dialog.comboBox1.Enabled = idle;
-		dialog.textBox1.Enabled = idle;
+		// These controls are enabled only while the controller is connected and no work is
+		// queued.
+		dialog.comboBox1.Enabled = connected && idle;
+		dialog.textBox1.Enabled = connected && idle;
 
 		dialog.pictureBox20.BackColor = Jog ? Color.Red : Color.LightGray;
 		dialog.pictureBox21.BackColor = dwell != 0 ? Color.Red : Color.LightGray;

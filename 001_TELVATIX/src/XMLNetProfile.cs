@@ -39,7 +39,7 @@ public class XMLNetProfile {
 	
 	public bool Save()
 	{
-		XmlTextWriter writer;
+		XmlTextWriter writer = null;
 		bool ok = true;
 		
 		try {
@@ -47,10 +47,13 @@ public class XMLNetProfile {
 			writer = new XmlTextWriter(profileFileSpec, System.Text.Encoding.ASCII);
 			writer.Formatting = Formatting.Indented;
 			profileDocument.WriteContentTo(writer);
-			writer.Close();
 		} catch (XmlException e) {
 			MessageBox.Show("Save Warning - " + e.Message, "XMLNetProfile");
 			ok = false;
+		} finally {
+			// Closed whatever is thrown, so the file is never left open.
+			if (writer != null)
+				writer.Close();
 		}
 		return ok;
 	}

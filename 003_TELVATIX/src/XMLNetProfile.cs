@@ -46,19 +46,25 @@ public class XMLNetProfile
     public bool Save()
     {
         bool result = true;
+        XmlTextWriter writer = null;
         try
         {
             // ASCII output writes non-ASCII text as character references.
-            XmlTextWriter writer = new XmlTextWriter(profileFileSpec, Encoding.ASCII);
+            writer = new XmlTextWriter(profileFileSpec, Encoding.ASCII);
             writer.Formatting = Formatting.Indented;
             profileDocument.WriteContentTo(writer);
-            writer.Close();
         }
         catch (XmlException ex)
         {
             string message = "Save Warning - " + ex.Message;
             MessageBox.Show(message, "XMLNetProfile");
             result = false;
+        }
+        finally
+        {
+            // Closed whatever is thrown, so the file is never left open.
+            if (writer != null)
+                writer.Close();
         }
         return result;
     }
