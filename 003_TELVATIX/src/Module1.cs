@@ -297,7 +297,7 @@ internal partial class Module1
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe void MYProc(HWND__* p0, uint p1, uint p2, uint p3);
 
-  [DllImport("kernel32", CallingConvention = CallingConvention.StdCall,
+  [DllImport("USER32", CallingConvention = CallingConvention.StdCall,
       EntryPoint = "KillTimer", SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
@@ -1358,9 +1358,9 @@ internal partial class Module1
       SetBackColor(dialog.pictureBox18, Color.LightGray);
     }
 
-    // The settings controls can be edited only while nothing is running and the value at 166476 is
-    // zero.
-    bool editable = !HRUN && *(int*)((nint)Engine + 166476) == 0;
+    // The settings controls can be edited only while the controller is connected, nothing is
+    // running and the value at 166476 is zero.
+    bool editable = ETHconnect && !HRUN && *(int*)((nint)Engine + 166476) == 0;
     Control[] settings =
     {
       dialog.comboBox1, dialog.comboBox2, dialog.comboBox3, dialog.comboBox4, dialog.comboBox5, dialog.comboBox6,
@@ -1497,8 +1497,8 @@ internal partial class Module1
     {
       if (xyzDemoDialog1.textBox2.Text != "")
       {
-        // A digit string too long for int makes int.Parse throw.
-        EncPPR = int.Parse(xyzDemoDialog1.textBox2.Text);
+        // A digit string too long for int leaves 0, which the check below sets to 1.
+        int.TryParse(xyzDemoDialog1.textBox2.Text, out EncPPR);
       }
       else
       {
@@ -1526,7 +1526,7 @@ internal partial class Module1
       {
         if (xyzDemoDialog.textBox1.Text != "")
         {
-          num = int.Parse(xyzDemoDialog.textBox1.Text);
+          int.TryParse(xyzDemoDialog.textBox1.Text, out num);
         }
         else
         {
@@ -1561,7 +1561,7 @@ internal partial class Module1
       if (num == (sbyte)1 || num == (sbyte)2)
       {
         sbyte pin = *(sbyte*)((nint)source + 163928);
-        if (pin < 10 || pin == 14 || pin == 16 || pin == 17)
+        if ((pin > 0 && pin < 10) || pin == 14 || pin == 16 || pin == 17)
           return true;
       }
     }
@@ -1581,7 +1581,7 @@ internal partial class Module1
       if (num == (sbyte)1 || num == (sbyte)2)
       {
         sbyte pin = *(sbyte*)((nint)source + 163929);
-        if (pin < 10 || pin == 14 || pin == 16 || pin == 17)
+        if ((pin > 0 && pin < 10) || pin == 14 || pin == 16 || pin == 17)
           return true;
       }
     }

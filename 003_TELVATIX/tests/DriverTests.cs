@@ -13,6 +13,7 @@ public unsafe class DriverTests : Plug
 		ErrorString(8, 1);
 		E[163955] = 1;
 		E[163928] = 10;
+		E[163929] = 2;
 		E[163930] = E[163931] = 1;
 		Module1.Engine = Module1.MainPlanner = IntPtr.Zero;
 		Module1.piInitControl((IntPtr)E, (IntPtr)P);
