@@ -238,7 +238,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe void MYProc(HWND__* p0, uint p1, uint p2, uint p3);
 
-	[DllImport("kernel32", EntryPoint = "KillTimer", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
+	[DllImport("USER32", EntryPoint = "KillTimer", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe int KillTimer(HWND__* p0, uint p1);
@@ -1286,9 +1286,9 @@ internal partial class Module1
 				XYZDemoDialog form = MG.xyzDemoDialog;
 				if ((Sorsz == 0))
 				{
-					// The regex also matches an empty string, so the separate empty check is
-					// needed before int.Parse.
-					if (((Regex.IsMatch(form.textBox2.Text, "^[0-9]*$") && form.textBox2.Text != "") && int.Parse(form.textBox2.Text) > 999) && int.Parse(form.textBox2.Text) < 2256)
+					// The regex takes digits only, at most nine after any leading zeros, so
+					// int.Parse cannot overflow.
+					if (((Regex.IsMatch(form.textBox2.Text, "^0*[0-9]{1,9}$") && form.textBox2.Text != "") && int.Parse(form.textBox2.Text) > 999) && int.Parse(form.textBox2.Text) < 2256)
 					{
 						((Control)form.textBox2).BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form.textBox2.Text);
@@ -1301,7 +1301,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 1))
 				{
-					if (((Regex.IsMatch(form.textBox3.Text, "^[0-9]*$") && form.textBox3.Text != "") && int.Parse(form.textBox3.Text) > 999) && int.Parse(form.textBox3.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox3.Text, "^0*[0-9]{1,9}$") && form.textBox3.Text != "") && int.Parse(form.textBox3.Text) > 999) && int.Parse(form.textBox3.Text) < 2256)
 					{
 						((Control)form.textBox3).BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form.textBox3.Text);
@@ -1314,7 +1314,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 2))
 				{
-					if (((Regex.IsMatch(form.textBox4.Text, "^[0-9]*$") && form.textBox4.Text != "") && int.Parse(form.textBox4.Text) > 999) && int.Parse(form.textBox4.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox4.Text, "^0*[0-9]{1,9}$") && form.textBox4.Text != "") && int.Parse(form.textBox4.Text) > 999) && int.Parse(form.textBox4.Text) < 2256)
 					{
 						((Control)form.textBox4).BackColor = SystemColors.Window;
 						UserDROAnIn3 = int.Parse(form.textBox4.Text);
@@ -1327,7 +1327,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 3))
 				{
-					if (((Regex.IsMatch(form.textBox5.Text, "^[0-9]*$") && form.textBox5.Text != "") && int.Parse(form.textBox5.Text) > 999) && int.Parse(form.textBox5.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox5.Text, "^0*[0-9]{1,9}$") && form.textBox5.Text != "") && int.Parse(form.textBox5.Text) > 999) && int.Parse(form.textBox5.Text) < 2256)
 					{
 						((Control)form.textBox5).BackColor = SystemColors.Window;
 						UserDROAnIn4 = int.Parse(form.textBox5.Text);
@@ -1340,7 +1340,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 4))
 				{
-					if (((Regex.IsMatch(form.textBox6.Text, "^[0-9]*$") && form.textBox6.Text != "") && int.Parse(form.textBox6.Text) > 999) && int.Parse(form.textBox6.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox6.Text, "^0*[0-9]{1,9}$") && form.textBox6.Text != "") && int.Parse(form.textBox6.Text) > 999) && int.Parse(form.textBox6.Text) < 2256)
 					{
 						((Control)form.textBox6).BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form.textBox6.Text);
@@ -1353,7 +1353,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 5))
 				{
-					if (((Regex.IsMatch(form.textBox7.Text, "^[0-9]*$") && form.textBox7.Text != "") && int.Parse(form.textBox7.Text) > 999) && int.Parse(form.textBox7.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox7.Text, "^0*[0-9]{1,9}$") && form.textBox7.Text != "") && int.Parse(form.textBox7.Text) > 999) && int.Parse(form.textBox7.Text) < 2256)
 					{
 						((Control)form.textBox7).BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form.textBox7.Text);
@@ -1366,7 +1366,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 6))
 				{
-					if (((Regex.IsMatch(form.textBox8.Text, "^[0-9]*$") && form.textBox8.Text != "") && int.Parse(form.textBox8.Text) > 999) && int.Parse(form.textBox8.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox8.Text, "^0*[0-9]{1,9}$") && form.textBox8.Text != "") && int.Parse(form.textBox8.Text) > 999) && int.Parse(form.textBox8.Text) < 2256)
 					{
 						((Control)form.textBox8).BackColor = SystemColors.Window;
 						UserDROAnOut3 = int.Parse(form.textBox8.Text);
@@ -1379,7 +1379,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 7))
 				{
-					if (((Regex.IsMatch(form.textBox9.Text, "^[0-9]*$") && form.textBox9.Text != "") && int.Parse(form.textBox9.Text) > 999) && int.Parse(form.textBox9.Text) < 2256)
+					if (((Regex.IsMatch(form.textBox9.Text, "^0*[0-9]{1,9}$") && form.textBox9.Text != "") && int.Parse(form.textBox9.Text) > 999) && int.Parse(form.textBox9.Text) < 2256)
 					{
 						((Control)form.textBox9).BackColor = SystemColors.Window;
 						UserDROAnOut4 = int.Parse(form.textBox9.Text);
@@ -1400,7 +1400,7 @@ internal partial class Module1
 				UC3005LPT form2 = MG.UC3005lpt;
 				if ((Sorsz == 0))
 				{
-					if (((Regex.IsMatch(form2.textBox2.Text, "^[0-9]*$") && form2.textBox2.Text != "") && int.Parse(form2.textBox2.Text) > 999) && int.Parse(form2.textBox2.Text) < 2256)
+					if (((Regex.IsMatch(form2.textBox2.Text, "^0*[0-9]{1,9}$") && form2.textBox2.Text != "") && int.Parse(form2.textBox2.Text) > 999) && int.Parse(form2.textBox2.Text) < 2256)
 					{
 						((Control)form2.textBox2).BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form2.textBox2.Text);
@@ -1413,7 +1413,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 1))
 				{
-					if (((Regex.IsMatch(form2.textBox3.Text, "^[0-9]*$") && form2.textBox3.Text != "") && int.Parse(form2.textBox3.Text) > 999) && int.Parse(form2.textBox3.Text) < 2256)
+					if (((Regex.IsMatch(form2.textBox3.Text, "^0*[0-9]{1,9}$") && form2.textBox3.Text != "") && int.Parse(form2.textBox3.Text) > 999) && int.Parse(form2.textBox3.Text) < 2256)
 					{
 						((Control)form2.textBox3).BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form2.textBox3.Text);
@@ -1426,7 +1426,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 4))
 				{
-					if (((Regex.IsMatch(form2.textBox4.Text, "^[0-9]*$") && form2.textBox4.Text != "") && int.Parse(form2.textBox4.Text) > 999) && int.Parse(form2.textBox4.Text) < 2256)
+					if (((Regex.IsMatch(form2.textBox4.Text, "^0*[0-9]{1,9}$") && form2.textBox4.Text != "") && int.Parse(form2.textBox4.Text) > 999) && int.Parse(form2.textBox4.Text) < 2256)
 					{
 						((Control)form2.textBox4).BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form2.textBox4.Text);
@@ -1439,7 +1439,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 5))
 				{
-					if (((Regex.IsMatch(form2.textBox5.Text, "^[0-9]*$") && form2.textBox5.Text != "") && int.Parse(form2.textBox5.Text) > 999) && int.Parse(form2.textBox5.Text) < 2256)
+					if (((Regex.IsMatch(form2.textBox5.Text, "^0*[0-9]{1,9}$") && form2.textBox5.Text != "") && int.Parse(form2.textBox5.Text) > 999) && int.Parse(form2.textBox5.Text) < 2256)
 					{
 						((Control)form2.textBox5).BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form2.textBox5.Text);
@@ -1458,7 +1458,7 @@ internal partial class Module1
 				UC300StepperIO form3 = MG.UC300stepperio;
 				if ((Sorsz == 0))
 				{
-					if (((Regex.IsMatch(form3.textBox2.Text, "^[0-9]*$") && form3.textBox2.Text != "") && int.Parse(form3.textBox2.Text) > 999) && int.Parse(form3.textBox2.Text) < 2256)
+					if (((Regex.IsMatch(form3.textBox2.Text, "^0*[0-9]{1,9}$") && form3.textBox2.Text != "") && int.Parse(form3.textBox2.Text) > 999) && int.Parse(form3.textBox2.Text) < 2256)
 					{
 						((Control)form3.textBox2).BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form3.textBox2.Text);
@@ -1471,7 +1471,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 1))
 				{
-					if (((Regex.IsMatch(form3.textBox3.Text, "^[0-9]*$") && form3.textBox3.Text != "") && int.Parse(form3.textBox3.Text) > 999) && int.Parse(form3.textBox3.Text) < 2256)
+					if (((Regex.IsMatch(form3.textBox3.Text, "^0*[0-9]{1,9}$") && form3.textBox3.Text != "") && int.Parse(form3.textBox3.Text) > 999) && int.Parse(form3.textBox3.Text) < 2256)
 					{
 						((Control)form3.textBox3).BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form3.textBox3.Text);
@@ -1484,7 +1484,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 4))
 				{
-					if (((Regex.IsMatch(form3.textBox4.Text, "^[0-9]*$") && form3.textBox4.Text != "") && int.Parse(form3.textBox4.Text) > 999) && int.Parse(form3.textBox4.Text) < 2256)
+					if (((Regex.IsMatch(form3.textBox4.Text, "^0*[0-9]{1,9}$") && form3.textBox4.Text != "") && int.Parse(form3.textBox4.Text) > 999) && int.Parse(form3.textBox4.Text) < 2256)
 					{
 						((Control)form3.textBox4).BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form3.textBox4.Text);
@@ -1497,7 +1497,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 5))
 				{
-					if (((Regex.IsMatch(form3.textBox5.Text, "^[0-9]*$") && form3.textBox5.Text != "") && int.Parse(form3.textBox5.Text) > 999) && int.Parse(form3.textBox5.Text) < 2256)
+					if (((Regex.IsMatch(form3.textBox5.Text, "^0*[0-9]{1,9}$") && form3.textBox5.Text != "") && int.Parse(form3.textBox5.Text) > 999) && int.Parse(form3.textBox5.Text) < 2256)
 					{
 						((Control)form3.textBox5).BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form3.textBox5.Text);
@@ -1516,7 +1516,7 @@ internal partial class Module1
 				MK44 form4 = MG.MK44A;
 				if ((Sorsz == 0))
 				{
-					if (((Regex.IsMatch(form4.textBox2.Text, "^[0-9]*$") && form4.textBox2.Text != "") && int.Parse(form4.textBox2.Text) > 999) && int.Parse(form4.textBox2.Text) < 2256)
+					if (((Regex.IsMatch(form4.textBox2.Text, "^0*[0-9]{1,9}$") && form4.textBox2.Text != "") && int.Parse(form4.textBox2.Text) > 999) && int.Parse(form4.textBox2.Text) < 2256)
 					{
 						((Control)form4.textBox2).BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form4.textBox2.Text);
@@ -1529,7 +1529,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 1))
 				{
-					if (((Regex.IsMatch(form4.textBox3.Text, "^[0-9]*$") && form4.textBox3.Text != "") && int.Parse(form4.textBox3.Text) > 999) && int.Parse(form4.textBox3.Text) < 2256)
+					if (((Regex.IsMatch(form4.textBox3.Text, "^0*[0-9]{1,9}$") && form4.textBox3.Text != "") && int.Parse(form4.textBox3.Text) > 999) && int.Parse(form4.textBox3.Text) < 2256)
 					{
 						((Control)form4.textBox3).BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form4.textBox3.Text);
@@ -1542,7 +1542,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 4))
 				{
-					if (((Regex.IsMatch(form4.textBox4.Text, "^[0-9]*$") && form4.textBox4.Text != "") && int.Parse(form4.textBox4.Text) > 999) && int.Parse(form4.textBox4.Text) < 2256)
+					if (((Regex.IsMatch(form4.textBox4.Text, "^0*[0-9]{1,9}$") && form4.textBox4.Text != "") && int.Parse(form4.textBox4.Text) > 999) && int.Parse(form4.textBox4.Text) < 2256)
 					{
 						((Control)form4.textBox4).BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form4.textBox4.Text);
@@ -1555,7 +1555,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 5))
 				{
-					if (((Regex.IsMatch(form4.textBox5.Text, "^[0-9]*$") && form4.textBox5.Text != "") && int.Parse(form4.textBox5.Text) > 999) && int.Parse(form4.textBox5.Text) < 2256)
+					if (((Regex.IsMatch(form4.textBox5.Text, "^0*[0-9]{1,9}$") && form4.textBox5.Text != "") && int.Parse(form4.textBox5.Text) > 999) && int.Parse(form4.textBox5.Text) < 2256)
 					{
 						((Control)form4.textBox5).BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form4.textBox5.Text);
@@ -1574,7 +1574,7 @@ internal partial class Module1
 				Isobob form5 = MG.ISOBOB;
 				if ((Sorsz == 0))
 				{
-					if (((Regex.IsMatch(form5.textBox2.Text, "^[0-9]*$") && form5.textBox2.Text != "") && int.Parse(form5.textBox2.Text) > 999) && int.Parse(form5.textBox2.Text) < 2256)
+					if (((Regex.IsMatch(form5.textBox2.Text, "^0*[0-9]{1,9}$") && form5.textBox2.Text != "") && int.Parse(form5.textBox2.Text) > 999) && int.Parse(form5.textBox2.Text) < 2256)
 					{
 						((Control)form5.textBox2).BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form5.textBox2.Text);
@@ -1587,7 +1587,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 1))
 				{
-					if (((Regex.IsMatch(form5.textBox3.Text, "^[0-9]*$") && form5.textBox3.Text != "") && int.Parse(form5.textBox3.Text) > 999) && int.Parse(form5.textBox3.Text) < 2256)
+					if (((Regex.IsMatch(form5.textBox3.Text, "^0*[0-9]{1,9}$") && form5.textBox3.Text != "") && int.Parse(form5.textBox3.Text) > 999) && int.Parse(form5.textBox3.Text) < 2256)
 					{
 						((Control)form5.textBox3).BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form5.textBox3.Text);
@@ -1600,7 +1600,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 4))
 				{
-					if (((Regex.IsMatch(form5.textBox4.Text, "^[0-9]*$") && form5.textBox4.Text != "") && int.Parse(form5.textBox4.Text) > 999) && int.Parse(form5.textBox4.Text) < 2256)
+					if (((Regex.IsMatch(form5.textBox4.Text, "^0*[0-9]{1,9}$") && form5.textBox4.Text != "") && int.Parse(form5.textBox4.Text) > 999) && int.Parse(form5.textBox4.Text) < 2256)
 					{
 						((Control)form5.textBox4).BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form5.textBox4.Text);
@@ -1613,7 +1613,7 @@ internal partial class Module1
 				}
 				else if ((Sorsz == 5))
 				{
-					if (((Regex.IsMatch(form5.textBox5.Text, "^[0-9]*$") && form5.textBox5.Text != "") && int.Parse(form5.textBox5.Text) > 999) && int.Parse(form5.textBox5.Text) < 2256)
+					if (((Regex.IsMatch(form5.textBox5.Text, "^0*[0-9]{1,9}$") && form5.textBox5.Text != "") && int.Parse(form5.textBox5.Text) > 999) && int.Parse(form5.textBox5.Text) < 2256)
 					{
 						((Control)form5.textBox5).BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form5.textBox5.Text);
@@ -1631,8 +1631,8 @@ internal partial class Module1
 
 	/// <summary>
 	/// Validates the index prescaler, which must be 1–999. Empty text shows a message and resets to
-	/// 1. Text with non-digits leaves num at 0, so the range check below resets it to 1 without a
-	/// message.
+	/// 1. Text with non-digits, or digits too many for an int, leaves num at 0, so the range check
+	/// below resets it to 1 without a message.
 	/// </summary>
 	internal static void IndexChange()
 	{
@@ -1644,7 +1644,7 @@ internal partial class Module1
 			{
 				if ((form.textBox1.Text != ""))
 				{
-					num = int.Parse(form.textBox1.Text);
+					int.TryParse(form.textBox1.Text, out num);
 				}
 				else
 				{
@@ -1678,7 +1678,7 @@ internal partial class Module1
 			{
 				if ((form.textBox1.Text != ""))
 				{
-					num = int.Parse(form.textBox1.Text);
+					int.TryParse(form.textBox1.Text, out num);
 				}
 				else
 				{
@@ -1712,7 +1712,7 @@ internal partial class Module1
 			{
 				if ((form.textBox1.Text != ""))
 				{
-					num = int.Parse(form.textBox1.Text);
+					int.TryParse(form.textBox1.Text, out num);
 				}
 				else
 				{
@@ -1746,7 +1746,7 @@ internal partial class Module1
 			{
 				if ((form.textBox1.Text != ""))
 				{
-					num = int.Parse(form.textBox1.Text);
+					int.TryParse(form.textBox1.Text, out num);
 				}
 				else
 				{
@@ -1780,7 +1780,7 @@ internal partial class Module1
 			{
 				if ((form.textBox1.Text != ""))
 				{
-					num = int.Parse(form.textBox1.Text);
+					int.TryParse(form.textBox1.Text, out num);
 				}
 				else
 				{

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using TELVATIX;
 using Xunit;
@@ -105,6 +106,30 @@ public unsafe class WindowTests : IDisposable
 			Assert.Same(set ? BoardLayout.InpOn : BoardLayout.InpOff, Control<PictureBox>(form, input).Image);
 			Assert.Equal(set ? Color.Red : Color.LightGray, Control<PictureBox>(form, "JogLampa").BackColor);
 		}
+	}
+
+	// A click on a row's negate cell flips its negation; once the grid was disabled and enabled
+	// again, which leaves it no current cell, a click that sets none changes nothing.
+	[Theory]
+	[InlineData(10)]
+	[InlineData(4)]
+	public void NegateClickFlipsTheCurrentRowAndNothingWithoutOne(int board)
+	{
+		Form form = Window(board);
+		form.Show();
+		DataGridView grid = Control<DataGridView>(form, "dataGridView1");
+		CheckBox enabled = Control<CheckBox>(form, "checkBox4");
+		MethodInfo onClick = typeof(DataGridView).GetMethod("OnCellMouseClick", BindingFlags.Instance | BindingFlags.NonPublic);
+		Action click = () => onClick.Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(3, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)) });
+		enabled.Checked = true;
+		grid.CurrentCell = grid.Rows[0].Cells[3];
+		click();
+		Assert.True(Module1.Negate[0]);
+		enabled.Checked = false;
+		enabled.Checked = true;
+		Assert.Null(grid.CurrentCell);
+		click();
+		Assert.True(Module1.Negate[0]);
 	}
 
 	// While IPFE is set, a row's function (1 stop, 2 reset) runs when its input turns active,

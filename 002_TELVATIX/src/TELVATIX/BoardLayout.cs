@@ -246,8 +246,11 @@ namespace TELVATIX
 			}
 			form.FormClosing += (sender, e) =>
 			{
-				e.Cancel = true;
-				form.Visible = false;
+				if (e.CloseReason == CloseReason.UserClosing)
+				{
+					e.Cancel = true;
+					form.Visible = false;
+				}
 			};
 		}
 	}

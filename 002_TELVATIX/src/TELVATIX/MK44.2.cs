@@ -15,13 +15,17 @@ namespace TELVATIX
 		}
 		
 		/// <summary>
-		/// Cancelling the close keeps the form instance alive so it can be shown again; it is only
-		/// hidden, never disposed by the user closing it.
+		/// Cancelling a user's close keeps the form instance alive so it can be shown again; it is
+		/// only hidden, never disposed by the user closing it. Other closes (application exit,
+		/// shutdown) go on.
 		/// </summary>
 		private void MK44A_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			e.Cancel = true;
-			Visible = false;
+			if (e.CloseReason == CloseReason.UserClosing)
+			{
+				e.Cancel = true;
+				Visible = false;
+			}
 		}
 		
 		private void textBox2_TextChanged(object sender, EventArgs e)
@@ -140,8 +144,9 @@ namespace TELVATIX
 		private void dataGridView1_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)
 		{
 			// Acts on the current cell rather than the clicked cell from the event args, so it
-			// relies on the click having already moved the current cell.
-			if (dataGridView1.CurrentCell.ColumnIndex == 3)
+			// relies on the click having already moved the current cell; a header click, or one
+			// after the grid was disabled, leaves none.
+			if (dataGridView1.CurrentCell != null && dataGridView1.CurrentCell.ColumnIndex == 3)
 			{
 				// CheckNegate's result picks which value the invert column shows for the row,
 				// Bekapcs when true and Kikapcs when false.

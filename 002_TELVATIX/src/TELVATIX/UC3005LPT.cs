@@ -21,10 +21,12 @@ namespace TELVATIX
 		
 		private void UC3005LPT_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// Cancelling the close keeps the form alive so it can be shown again; it is only
-			// hidden, and its control state persists.
-			e.Cancel = true ;
-		    this.Visible = false;
+			// Cancelling a user's close keeps the form alive so it can be shown again; it is only
+			// hidden, and its control state persists. Other closes (application exit, shutdown) go on.
+			if (e.CloseReason == CloseReason.UserClosing){
+				e.Cancel = true ;
+				this.Visible = false;
+			}
 				
 		}
 		
@@ -132,7 +134,8 @@ namespace TELVATIX
 		
 		void dataGridView1_CellMouseClick(object sender, System.Windows.Forms.DataGridViewCellMouseEventArgs e)
 		{
-			if (dataGridView1.CurrentCell.ColumnIndex == 3){
+			// A header click, or one after the grid was disabled, leaves no current cell.
+			if (dataGridView1.CurrentCell != null && dataGridView1.CurrentCell.ColumnIndex == 3){
 				// The negation cell shows Bekapcs or Kikapcs from the state Module1.CheckNegate
 				// returns for that row, so the text follows the module rather than the click.
 				if (Module1.CheckNegate(dataGridView1.CurrentCell.RowIndex)){
