@@ -3,7 +3,7 @@ using System.Linq;
 namespace TELVATIX
 {
 	/// <summary>
-	/// Part 002's layout of the MK44 board's window; the handlers MK44.2.cs defines are wired by name.
+	/// Part 002's layout of the MK44 board's window; the handlers MK44.Handlers.cs defines are wired by name.
 	/// </summary>
 	public partial class MK44
 	{
