@@ -11,8 +11,6 @@ using System.Windows.Forms;
 
 using TELVATIX;
 
-using b;
-
 using ATL;
 
 using std;
@@ -78,27 +76,27 @@ internal partial class Module1
 	[DllImport("msvcrt", EntryPoint = "ThrowModuleLoadException", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void ll(string p0, Exception p1);
+	public static extern void ThrowModuleLoadException(string p0, Exception p1);
 
 	[DllImport("msvcrt", EntryPoint = "ThrowModuleLoadException", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void ll(string p0);
+	public static extern void ThrowModuleLoadException(string p0);
 
 	[DllImport("USBControllerUC400Ethernetv4_scr", EntryPoint = "TerminateModule", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void lm();
+	public static extern void TerminateModule();
 
 	[DllImport("msvcrt", EntryPoint = "ThrowNestedModuleLoadException", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void ln(Exception p0, Exception p1);
+	public static extern void ThrowNestedModuleLoadException(Exception p0, Exception p1);
 
 	[DllImport("msvcrt", EntryPoint = "RegisterModuleUninitializer", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern void lo(EventHandler p0);
+	public static extern void RegisterModuleUninitializer(EventHandler p0);
 
 	[DllImport("msvcrt", EntryPoint = "_cexit", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -113,12 +111,12 @@ internal partial class Module1
 	[DllImport("msvcp70", EntryPoint = "StringTidy", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void lq(q* p0);
+	public static extern unsafe void StringTidy(basic_string* p0);
 
 	[DllImport("msvcp70", EntryPoint = "StringCStr", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe sbyte* lr(q* p0);
+	public static extern unsafe sbyte* StringCStr(basic_string* p0);
 
 	[DllImport("msvcrt", EntryPoint = "??2@YAPAXI@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -133,7 +131,7 @@ internal partial class Module1
 	[DllImport("msvcrt", EntryPoint = "??3@YAXPAX@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void ls(void* p0);
+	public static extern unsafe void DeleteScalar(void* p0);
 
 	[DllImport("msvcrt", EntryPoint = "_encode_pointer", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -158,17 +156,17 @@ internal partial class Module1
 	[DllImport("msvcp70", EntryPoint = "??1string@std@@QAE@XZ", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe q* lt(q* p0);
+	public static extern unsafe basic_string* StringDestructor(basic_string* p0);
 
 	[DllImport("msvcp70", EntryPoint = "??0string@std@@QAE@ABV01@@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe q* lu(q* p0, q* p1);
+	public static extern unsafe basic_string* StringConstructor(basic_string* p0, basic_string* p1);
 
 	[DllImport("msvcp70", EntryPoint = "??0string@std@@QAE@PBD@Z", SetLastError = true, CallingConvention = CallingConvention.ThisCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe q* lu(q* p0, sbyte* p1);
+	public static extern unsafe basic_string* StringConstructor(basic_string* p0, sbyte* p1);
 
 	[DllImport("shell32", EntryPoint = "ShellExecuteA", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -193,17 +191,17 @@ internal partial class Module1
 	[DllImport("msvcp70", EntryPoint = "??$?HDU?$char_traits@D@std@@V?$allocator@D@1@@std@@YA?AV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@PBDABV10@@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe q* lv(q* p0, q* p1, q* p2);
+	public static extern unsafe basic_string* StringConcat(basic_string* p0, basic_string* p1, basic_string* p2);
 
 	[DllImport("msvcp70", EntryPoint = "??$?HDU?$char_traits@D@std@@V?$allocator@D@1@@std@@YA?AV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@ABV10@PBD@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe q* lv(q* p0, sbyte* p1, q* p2);
+	public static extern unsafe basic_string* StringConcat(basic_string* p0, sbyte* p1, basic_string* p2);
 
 	[DllImport("msvcp70", EntryPoint = "??$?HDU?$char_traits@D@std@@V?$allocator@D@1@@std@@YA?AV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@ABV10@ABV10@@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe q* lv(q* p0, q* p1, sbyte* p2);
+	public static extern unsafe basic_string* StringConcat(basic_string* p0, basic_string* p1, sbyte* p2);
 
 	[DllImport("advapi32", EntryPoint = "RegQueryValueExA", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -232,7 +230,7 @@ internal partial class Module1
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public static extern unsafe void* lw(uint p0);
+	public static extern unsafe void* OperatorNew(uint p0);
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -455,18 +453,17 @@ internal partial class Module1
 		languageInitState = default(Progress.State);
 	}
 
-	internal unsafe static void InitializeDefaultDomain(LanguageSupport* e)
+	internal unsafe static void InitializeDefaultDomain(LanguageSupport* languageSupport)
 	{
-		SetMessage((c*)e, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+		SetMessage((MarshalManagedToNative*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
 		InitializeDefaultDomainCore();
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static void InitializeUnloadEvent(LanguageSupport* e)
+	internal unsafe static void InitializeUnloadEvent(LanguageSupport* languageSupport)
 	{
-		SetMessage((c*)e, "The C++ module failed to load during registration for the unload events.\n");
-		EventHandler el = new EventHandler(DomainUnload);
-		lo(el);
+		SetMessage((MarshalManagedToNative*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
+		RegisterModuleUninitializer(new EventHandler(DomainUnload));
 	}
 
 	internal static void RunAppExitCallback()
@@ -502,9 +499,9 @@ internal partial class Module1
 		{
 			// The count is read before the callbacks so that the final cleanup CleanupLastAppDomain runs only for
 			// the last reference.
-			bool e = Interlocked.Decrement(ref appDomainCount) == 0;
+			bool lastReference = Interlocked.Decrement(ref appDomainCount) == 0;
 			_app_exit_callback();
-			if ((e))
+			if (lastReference)
 			{
 				CleanupLastAppDomain();
 			}
@@ -513,7 +510,7 @@ internal partial class Module1
 
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Cleanup(LanguageSupport* e, Exception innerException)
+	internal unsafe static void Cleanup(LanguageSupport* languageSupport, Exception innerException)
 	{
 		try
 		{
@@ -526,27 +523,28 @@ internal partial class Module1
 		}
 		catch (Exception exception)
 		{
-			ln(innerException, exception);
+			ThrowNestedModuleLoadException(innerException, exception);
 		}
 		catch
 		{
-			ln(innerException, null);
+			ThrowNestedModuleLoadException(innerException, null);
 		}
 	}
 
 	/// <summary>
-	/// Increments appDomainCount inside a finally block so the count and i cannot get out of step on an
-	/// asynchronous abort. Cleanup then undoes only an increment that actually happened.
+	/// Increments appDomainCount inside a finally block so the count and the counted flag cannot get
+	/// out of step on an asynchronous abort. Cleanup then undoes only an increment that actually
+	/// happened.
 	/// </summary>
 	[DebuggerStepThrough]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-	internal unsafe static void Initialize(LanguageSupport* e)
+	internal unsafe static void Initialize(LanguageSupport* languageSupport)
 	{
-		bool i = false;
+		bool counted = false;
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
-			SetMessage((c*)e, "The C++ module failed to load.\n");
+			SetMessage((MarshalManagedToNative*)languageSupport, "The C++ module failed to load.\n");
 			RuntimeHelpers.PrepareConstrainedRegions();
 			try
 			{
@@ -554,77 +552,75 @@ internal partial class Module1
 			finally
 			{
 				Interlocked.Increment(ref appDomainCount);
-				i = true;
+				counted = true;
 			}
-			InitializeModule(e);
+			InitializeModule(languageSupport);
 		}
 		catch (Exception exception)
 		{
-			if (i)
+			if (counted)
 			{
-				Cleanup(e, exception);
+				Cleanup(languageSupport, exception);
 			}
 			// The message read here is the last one SetMessage stored, so it names the stage that
 			// failed.
-			string o = GetMessage((c*)e);
-			ll(o, exception);
+			ThrowModuleLoadException(GetMessage((MarshalManagedToNative*)languageSupport), exception);
 		}
 		catch
 		{
-			if (i)
+			if (counted)
 			{
-				Cleanup(e, null);
+				Cleanup(languageSupport, null);
 			}
-			string o = GetMessage((c*)e);
-			ll(o, null);
+			ThrowModuleLoadException(GetMessage((MarshalManagedToNative*)languageSupport), null);
 		}
 	}
 
-	internal unsafe static LanguageSupport* ConstructLanguageSupport(LanguageSupport* e)
+	internal unsafe static LanguageSupport* ConstructLanguageSupport(LanguageSupport* languageSupport)
 	{
-		AllocateMessageHandle((c*)e);
-		return e;
+		AllocateMessageHandle((MarshalManagedToNative*)languageSupport);
+		return languageSupport;
 	}
 
-	internal unsafe static void DestructLanguageSupport(LanguageSupport* e)
+	internal unsafe static void DestructLanguageSupport(LanguageSupport* languageSupport)
 	{
-		FreeMessageHandle((c*)e);
+		FreeMessageHandle((MarshalManagedToNative*)languageSupport);
 	}
 
 	/// <summary>
-	/// Stores a GCHandle to null in the first int of e. SetMessage/GetMessage later swap its
+	/// Stores a GCHandle to null in the first int of root. SetMessage/GetMessage later swap its
 	/// target. This needs 32-bit pointers because ToInt32 is used.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static unsafe c* AllocateMessageHandle(c* e)
+	internal static unsafe MarshalManagedToNative* AllocateMessageHandle(MarshalManagedToNative* root)
 	{
 		IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
-		*(int*)e = intPtr.ToInt32();
-		return e;
+		*(int*)root = intPtr.ToInt32();
+		return root;
 	}
 
 	[DebuggerStepThrough]
-	internal static unsafe void FreeMessageHandle(c* e)
+	internal static unsafe void FreeMessageHandle(MarshalManagedToNative* root)
 	{
 		// Frees the handle and zeroes the slot, so a stale handle value is not left in the slot.
-		IntPtr intPtr = new IntPtr(*(int*)e);
+		IntPtr intPtr = new IntPtr(*(int*)root);
 		GCHandle gCHandle = (GCHandle)intPtr;
 		gCHandle.Free();
-		*(int*)e = 0;
+		*(int*)root = 0;
 	}
 
 	[DebuggerStepThrough]
-	internal unsafe static c* SetMessage(c* e, string t)
+	internal unsafe static MarshalManagedToNative* SetMessage(MarshalManagedToNative* root, string message)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
+		IntPtr intPtr = new IntPtr(*(int*)root);
 		GCHandle gCHandle = (GCHandle)intPtr;
-		gCHandle.Target = t;
-		return e;
+		gCHandle.Target = message;
+		return root;
 	}
 
-	internal unsafe static string GetMessage(c* e)
+	internal unsafe static string GetMessage(MarshalManagedToNative* root)
 	{
-		IntPtr intPtr = new IntPtr(*(int*)e);
+		IntPtr intPtr = new IntPtr(*(int*)root);
 		GCHandle gCHandle = (GCHandle)intPtr;
 		return (string)gCHandle.Target;
 	}
@@ -771,15 +767,15 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// The first int of e holds the pointer. A value of zero is skipped, so delete is never called
-	/// with null.
+	/// The first int of pointer holds the pointer. A value of zero is skipped, so delete is never
+	/// called with null.
 	/// </summary>
-	internal unsafe static void DeletePointer(aj* e)
+	internal unsafe static void DeletePointer(auto_ptr* pointer)
 	{
-		uint i = (uint)(*(int*)e);
-		if (i != 0U)
+		uint address = (uint)(*(int*)pointer);
+		if (address != 0U)
 		{
-			delete((void*)i);
+			delete((void*)address);
 		}
 	}
 

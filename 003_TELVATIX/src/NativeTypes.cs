@@ -67,3 +67,57 @@ internal struct IBindStatusCallback
 internal struct IUnknown
 {
 }
+
+// The language-support block whose first word holds the message handle.
+internal struct MarshalManagedToNative
+{
+}
+
+internal struct HRSRC__
+{
+}
+
+internal struct sockaddr
+{
+}
+
+internal struct fd_set
+{
+}
+
+internal struct timeval
+{
+}
+
+internal struct WSAData
+{
+}
+
+internal struct _WSAPROTOCOL_INFOA
+{
+}
+
+internal struct _SECURITY_ATTRIBUTES
+{
+}
+
+internal struct _LARGE_INTEGER
+{
+}
+
+internal struct TrajBuffer
+{
+}
+
+namespace std
+{
+  // The C++ standard string the runtime imports take.
+  internal struct basic_string
+  {
+  }
+
+  // An owning pointer; its first word holds the pointer.
+  internal struct auto_ptr
+  {
+  }
+}
