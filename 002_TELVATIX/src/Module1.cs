@@ -359,42 +359,15 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsNativeInitAllowed()
 	{
-		int i;
 		if (__native_dllmain_reason == uint.MaxValue)
 		{
-			i = 0;
+			return true;
 		}
-		else
-		{
-			i = 1;
-		}
-		if ((i) == 0)
+		if (__native_vcclrit_reason != uint.MaxValue)
 		{
 			return true;
 		}
-		int s;
-		if (__native_vcclrit_reason == uint.MaxValue)
-		{
-			s = 0;
-		}
-		else
-		{
-			s = 1;
-		}
-		if ((s) != 0)
-		{
-			return true;
-		}
-		int e;
-		if (__native_dllmain_reason != 1u && __native_dllmain_reason != 0u)
-		{
-			e = 1;
-		}
-		else
-		{
-			e = 0;
-		}
-		return (e != 0);
+		return __native_dllmain_reason != 1u && __native_dllmain_reason != 0u;
 	}
 
 	internal unsafe static int KeepAliveCallback(void* cookie)
@@ -404,18 +377,9 @@ internal partial class Module1
 	}
 
 	[return: MarshalAs(UnmanagedType.U1)]
-	internal static bool NeedsUninitialize()
+	internal static bool NeedsInitialization()
 	{
-		int i;
-		if ((HasManagedInitializers() && !managedInitialized) || (HasNativeInitializers() && !nativeInitialized && __native_startup_state == default(__enative_startup_state)))
-		{
-			i = 1;
-		}
-		else
-		{
-			i = 0;
-		}
-		return (i != 0);
+		return (HasManagedInitializers() && !managedInitialized) || (HasNativeInitializers() && !nativeInitialized && __native_startup_state == default(__enative_startup_state));
 	}
 
 	internal static void ResetAppDomainInitialized()
@@ -640,16 +604,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool IsLockCreated()
 	{
-		int i;
-		if (GetLock() == null)
-		{
-			i = 0;
-		}
-		else
-		{
-			i = 1;
-		}
-		return (i != 0);
+		return GetLock() != null;
 	}
 
 	/// <summary>
@@ -661,9 +616,8 @@ internal partial class Module1
 	{
 		if (!IsLockCreated())
 		{
-			object @object = new object();
 			lockHandle = null;
-			SetLock(@object);
+			SetLock(new object());
 			lockReferenceCount = 0;
 		}
 		lockReferenceCount = lockReferenceCount + 1;
@@ -673,26 +627,26 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool EnterLock()
 	{
-		bool i = false;
+		bool entered = false;
 		if (IsLockCreated())
 		{
 			Monitor.Enter(GetLock());
-			i = true;
+			entered = true;
 		}
-		return (i);
+		return entered;
 	}
 
 	[DebuggerStepThrough]
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool ExitLock()
 	{
-		bool i = false;
+		bool exited = false;
 		if (IsLockCreated())
 		{
 			Monitor.Exit(GetLock());
-			i = true;
+			exited = true;
 		}
-		return (i);
+		return exited;
 	}
 
 	[DebuggerStepThrough]
@@ -700,7 +654,7 @@ internal partial class Module1
 	internal static bool InitializeLock()
 	{
 		AddLockReference();
-		return (IsLockCreated());
+		return IsLockCreated();
 	}
 
 	/// <summary>
@@ -720,9 +674,8 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool i = true;
-		int s = 0;
-		if (InitializeLock() == i)
+		int result = 0;
+		if (InitializeLock())
 		{
 			// 32 pointer-sized slots, which matches the list size of 32.
 			// The begin and end pointers start equal, meaning the list is empty.
@@ -730,16 +683,15 @@ internal partial class Module1
 			onExitBegin = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
 			onExitEnd = onExitBegin;
 			exitListSize = 32u;
-			s = 1;
+			result = 1;
 		}
-		return (s);
+		return result;
 	}
 
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool i = true;
-		if (InitializeLock() == i)
+		if (InitializeLock())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
 			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
@@ -748,7 +700,7 @@ internal partial class Module1
 		}
 		// Returns 1 even when the lock could not be set up, unlike _initatexit_m which returns 0
 		// then.
-		return (1);
+		return 1;
 	}
 
 	[DebuggerStepThrough]

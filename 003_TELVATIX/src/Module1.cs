@@ -550,26 +550,11 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool CanInitializeNative()
   {
-    int dllMainReasonSet;
     if (__native_dllmain_reason == uint.MaxValue)
-      dllMainReasonSet = 0;
-    else
-      dllMainReasonSet = 1;
-    if ((byte)dllMainReasonSet == 0)
       return true;
-    int clrReasonSet;
-    if (__native_vcclrit_reason == uint.MaxValue)
-      clrReasonSet = 0;
-    else
-      clrReasonSet = 1;
-    if ((byte)clrReasonSet != 0)
+    if (__native_vcclrit_reason != uint.MaxValue)
       return true;
-    int result;
-    if ((byte)((__native_dllmain_reason == 1U) ? 1 : 0) == 0 && (byte)((__native_dllmain_reason == 0U) ? 1 : 0) == 0)
-      result = 1;
-    else
-      result = 0;
-    return (byte)result != 0;
+    return __native_dllmain_reason != 1U && __native_dllmain_reason != 0U;
   }
 
   internal static unsafe int KeepAliveCallback(void* cookie)
@@ -581,12 +566,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool NeedsInitialization()
   {
-    int result;
-    if ((HasManagedInitializers() && !managedInitialized) || (HasNativeInitializers() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized))
-      result = 1;
-    else
-      result = 0;
-    return (byte)result != 0;
+    return (HasManagedInitializers() && !managedInitialized) || (HasNativeInitializers() && !nativeInitialized && __native_startup_state == __enative_startup_state.__uninitialized);
   }
 
   internal static void ResetModuleInitialized() => moduleInitialized = 0;
@@ -759,7 +739,7 @@ internal partial class Module1
     if (lockHandle != null)
     {
       IntPtr pointer = new IntPtr(lockHandle);
-      return (ValueType)GCHandle.FromIntPtr(pointer);
+      return GCHandle.FromIntPtr(pointer);
     }
     return null;
   }
@@ -768,12 +748,7 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static bool IsLockInitialized()
   {
-    int result;
-    if (GetLock() == null)
-      result = 0;
-    else
-      result = 1;
-    return (byte)result != 0;
+    return GetLock() != null;
   }
 
   [DebuggerStepThrough]
@@ -783,9 +758,8 @@ internal partial class Module1
     // drops back to zero.
     if (!IsLockInitialized())
     {
-      object lockObject = new object();
       lockHandle = null;
-      SetLock(lockObject);
+      SetLock(new object());
       lockCount = 0;
     }
     lockCount = lockCount + 1;
@@ -836,9 +810,8 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static unsafe int _initatexit_m()
   {
-    bool expected = true;
     int result = 0;
-    if (InitializeLock() == expected)
+    if (InitializeLock())
     {
       // The list holds 32 function pointers. The pointer is stored encoded and starts out with
       // begin equal to end, meaning the list is empty.
@@ -854,8 +827,7 @@ internal partial class Module1
   [DebuggerStepThrough]
   internal static unsafe int _initatexit_app_domain()
   {
-    bool expected = true;
-    if (InitializeLock() == expected)
+    if (InitializeLock())
     {
       IntPtr memory = Marshal.AllocHGlobal(128);
       __onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(memory.ToPointer());
