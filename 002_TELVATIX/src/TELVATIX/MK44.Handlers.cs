@@ -67,24 +67,20 @@ namespace TELVATIX
 		private void checkBox1_CheckedChanged(object sender, EventArgs e)
 		{
 			Module1.SROIn = checkBox1.Checked;
-			// The byte is 1 when unchecked, so the text box is enabled only while the box is
-			// unchecked.
-			byte i = (byte) (checkBox1.Checked ? 0 : 1);
-			textBox2.Enabled = i != 0;
+			// The text box is enabled only while the box is unchecked.
+			textBox2.Enabled = !checkBox1.Checked;
 		}
 		
 		private void checkBox2_CheckedChanged(object sender, EventArgs e)
 		{
 			Module1.FROIn = checkBox2.Checked;
-			byte i = (byte) (checkBox2.Checked ? 0 : 1);
-			textBox3.Enabled = i != 0;
+			textBox3.Enabled = !checkBox2.Checked;
 		}
 		
 		private void checkBox3_CheckedChanged(object sender, EventArgs e)
 		{
 			Module1.SpindleAnalogOut = checkBox3.Checked;
-			byte i = (byte) (checkBox3.Checked ? 0 : 1);
-			textBox4.Enabled = i != 0;
+			textBox4.Enabled = !checkBox3.Checked;
 		}
 		
 		private void comboBox2_SelectedIndexChanged(object sender, EventArgs e)
@@ -180,15 +176,15 @@ namespace TELVATIX
 			dataGridView1.Enabled = checkBox4.Checked;
 		}
 
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            // Calls mf only when disposing from code, and the finally block makes sure the base
-            // form is disposed even if mf throws.
-            if (e)
+            // Calls ReleaseComponents only when disposing from code, and the finally block makes
+            // sure the base form is disposed even if ReleaseComponents throws.
+            if (disposing)
             {
                 try
                 {
-                    this.mf();
+                    this.ReleaseComponents();
                 }
                 finally
                 {

@@ -354,7 +354,7 @@ namespace TELVATIX
     /// Releases the container that holds non-control components such as toolTip1; it does nothing
     /// when the container was never created.
     /// </summary>
-    private void mf()
+    private void ReleaseComponents()
     {
       // components stays null until InitializeComponent creates it, so this check covers a form
       // whose setup never got that far.

@@ -273,15 +273,15 @@ namespace TELVATIX
 
         public UC3005LPT()
         {
-            bool flag = false;
+            bool built = false;
             try
             {
                 this.InitializeComponent();
-                flag = true;
+                built = true;
             }
             finally
             {
-                if (!flag)
+                if (!built)
                 {
                     base.Dispose(true);
                 }
@@ -298,10 +298,9 @@ namespace TELVATIX
 
         private void ReleaseComponents()
         {
-            System.ComponentModel.IContainer container = this.components;
-            if (container != null)
+            if (this.components != null)
             {
-                container.Dispose();
+                this.components.Dispose();
             }
         }
     }

@@ -184,9 +184,9 @@ namespace TELVATIX
 		/// <summary>
 		/// With true, ReleaseComponents runs first and the base dispose always follows, even if it throws.
 		/// </summary>
-		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool e)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
-			if (e)
+			if (disposing)
 			{
 				try
 				{

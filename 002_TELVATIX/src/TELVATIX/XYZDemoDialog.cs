@@ -665,17 +665,17 @@ namespace TELVATIX
 		/// </summary>
 		public XYZDemoDialog()
 		{
-			bool flag = false;
+			bool built = false;
 			try
 			{
 				this.InitializeComponent();
 				// Set only after InitializeComponent has fully returned, so the finally block can
 				// tell a failed build from a finished one.
-				flag = true;
+				built = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!built)
 				{
 					// base.Dispose(true) is called directly so the form's own disposal runs even
 					// though construction did not finish.
@@ -690,13 +690,11 @@ namespace TELVATIX
 		/// </summary>
 		private void DisposeComponents()
 		{
-			IContainer iContainer = this.components;
-			bool flag = iContainer != null;
 			// When no designer components were created, the container is null and there is nothing
 			// to release.
-			if (flag)
+			if (this.components != null)
 			{
-				iContainer.Dispose();
+				this.components.Dispose();
 			}
 		}
 
