@@ -1238,12 +1238,12 @@ internal partial class Module1
 					// int.Parse cannot overflow.
 					if (((Regex.IsMatch(form.textBox2.Text, "^0*[0-9]{1,9}$") && form.textBox2.Text != "") && int.Parse(form.textBox2.Text) > 999) && int.Parse(form.textBox2.Text) < 2256)
 					{
-						((Control)form.textBox2).BackColor = SystemColors.Window;
+						form.textBox2.BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form.textBox2.Text);
 					}
 					else
 					{
-						((Control)form.textBox2).BackColor = Color.Red;
+						form.textBox2.BackColor = Color.Red;
 						UserDROAnIn1 = 0;
 					}
 				}
@@ -1251,12 +1251,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox3.Text, "^0*[0-9]{1,9}$") && form.textBox3.Text != "") && int.Parse(form.textBox3.Text) > 999) && int.Parse(form.textBox3.Text) < 2256)
 					{
-						((Control)form.textBox3).BackColor = SystemColors.Window;
+						form.textBox3.BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form.textBox3.Text);
 					}
 					else
 					{
-						((Control)form.textBox3).BackColor = Color.Red;
+						form.textBox3.BackColor = Color.Red;
 						UserDROAnIn2 = 0;
 					}
 				}
@@ -1264,12 +1264,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox4.Text, "^0*[0-9]{1,9}$") && form.textBox4.Text != "") && int.Parse(form.textBox4.Text) > 999) && int.Parse(form.textBox4.Text) < 2256)
 					{
-						((Control)form.textBox4).BackColor = SystemColors.Window;
+						form.textBox4.BackColor = SystemColors.Window;
 						UserDROAnIn3 = int.Parse(form.textBox4.Text);
 					}
 					else
 					{
-						((Control)form.textBox4).BackColor = Color.Red;
+						form.textBox4.BackColor = Color.Red;
 						UserDROAnIn3 = 0;
 					}
 				}
@@ -1277,12 +1277,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox5.Text, "^0*[0-9]{1,9}$") && form.textBox5.Text != "") && int.Parse(form.textBox5.Text) > 999) && int.Parse(form.textBox5.Text) < 2256)
 					{
-						((Control)form.textBox5).BackColor = SystemColors.Window;
+						form.textBox5.BackColor = SystemColors.Window;
 						UserDROAnIn4 = int.Parse(form.textBox5.Text);
 					}
 					else
 					{
-						((Control)form.textBox5).BackColor = Color.Red;
+						form.textBox5.BackColor = Color.Red;
 						UserDROAnIn4 = 0;
 					}
 				}
@@ -1290,12 +1290,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox6.Text, "^0*[0-9]{1,9}$") && form.textBox6.Text != "") && int.Parse(form.textBox6.Text) > 999) && int.Parse(form.textBox6.Text) < 2256)
 					{
-						((Control)form.textBox6).BackColor = SystemColors.Window;
+						form.textBox6.BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form.textBox6.Text);
 					}
 					else
 					{
-						((Control)form.textBox6).BackColor = Color.Red;
+						form.textBox6.BackColor = Color.Red;
 						UserDROAnOut1 = 0;
 					}
 				}
@@ -1303,12 +1303,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox7.Text, "^0*[0-9]{1,9}$") && form.textBox7.Text != "") && int.Parse(form.textBox7.Text) > 999) && int.Parse(form.textBox7.Text) < 2256)
 					{
-						((Control)form.textBox7).BackColor = SystemColors.Window;
+						form.textBox7.BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form.textBox7.Text);
 					}
 					else
 					{
-						((Control)form.textBox7).BackColor = Color.Red;
+						form.textBox7.BackColor = Color.Red;
 						UserDROAnOut2 = 0;
 					}
 				}
@@ -1316,12 +1316,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox8.Text, "^0*[0-9]{1,9}$") && form.textBox8.Text != "") && int.Parse(form.textBox8.Text) > 999) && int.Parse(form.textBox8.Text) < 2256)
 					{
-						((Control)form.textBox8).BackColor = SystemColors.Window;
+						form.textBox8.BackColor = SystemColors.Window;
 						UserDROAnOut3 = int.Parse(form.textBox8.Text);
 					}
 					else
 					{
-						((Control)form.textBox8).BackColor = Color.Red;
+						form.textBox8.BackColor = Color.Red;
 						UserDROAnOut3 = 0;
 					}
 				}
@@ -1329,12 +1329,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form.textBox9.Text, "^0*[0-9]{1,9}$") && form.textBox9.Text != "") && int.Parse(form.textBox9.Text) > 999) && int.Parse(form.textBox9.Text) < 2256)
 					{
-						((Control)form.textBox9).BackColor = SystemColors.Window;
+						form.textBox9.BackColor = SystemColors.Window;
 						UserDROAnOut4 = int.Parse(form.textBox9.Text);
 					}
 					else
 					{
-						((Control)form.textBox9).BackColor = Color.Red;
+						form.textBox9.BackColor = Color.Red;
 						UserDROAnOut4 = 0;
 					}
 				}
@@ -1350,12 +1350,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form2.textBox2.Text, "^0*[0-9]{1,9}$") && form2.textBox2.Text != "") && int.Parse(form2.textBox2.Text) > 999) && int.Parse(form2.textBox2.Text) < 2256)
 					{
-						((Control)form2.textBox2).BackColor = SystemColors.Window;
+						form2.textBox2.BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form2.textBox2.Text);
 					}
 					else
 					{
-						((Control)form2.textBox2).BackColor = Color.Red;
+						form2.textBox2.BackColor = Color.Red;
 						UserDROAnIn1 = 0;
 					}
 				}
@@ -1363,12 +1363,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form2.textBox3.Text, "^0*[0-9]{1,9}$") && form2.textBox3.Text != "") && int.Parse(form2.textBox3.Text) > 999) && int.Parse(form2.textBox3.Text) < 2256)
 					{
-						((Control)form2.textBox3).BackColor = SystemColors.Window;
+						form2.textBox3.BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form2.textBox3.Text);
 					}
 					else
 					{
-						((Control)form2.textBox3).BackColor = Color.Red;
+						form2.textBox3.BackColor = Color.Red;
 						UserDROAnIn2 = 0;
 					}
 				}
@@ -1376,12 +1376,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form2.textBox4.Text, "^0*[0-9]{1,9}$") && form2.textBox4.Text != "") && int.Parse(form2.textBox4.Text) > 999) && int.Parse(form2.textBox4.Text) < 2256)
 					{
-						((Control)form2.textBox4).BackColor = SystemColors.Window;
+						form2.textBox4.BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form2.textBox4.Text);
 					}
 					else
 					{
-						((Control)form2.textBox4).BackColor = Color.Red;
+						form2.textBox4.BackColor = Color.Red;
 						UserDROAnOut1 = 0;
 					}
 				}
@@ -1389,12 +1389,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form2.textBox5.Text, "^0*[0-9]{1,9}$") && form2.textBox5.Text != "") && int.Parse(form2.textBox5.Text) > 999) && int.Parse(form2.textBox5.Text) < 2256)
 					{
-						((Control)form2.textBox5).BackColor = SystemColors.Window;
+						form2.textBox5.BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form2.textBox5.Text);
 					}
 					else
 					{
-						((Control)form2.textBox5).BackColor = Color.Red;
+						form2.textBox5.BackColor = Color.Red;
 						UserDROAnOut2 = 0;
 					}
 				}
@@ -1408,12 +1408,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form3.textBox2.Text, "^0*[0-9]{1,9}$") && form3.textBox2.Text != "") && int.Parse(form3.textBox2.Text) > 999) && int.Parse(form3.textBox2.Text) < 2256)
 					{
-						((Control)form3.textBox2).BackColor = SystemColors.Window;
+						form3.textBox2.BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form3.textBox2.Text);
 					}
 					else
 					{
-						((Control)form3.textBox2).BackColor = Color.Red;
+						form3.textBox2.BackColor = Color.Red;
 						UserDROAnIn1 = 0;
 					}
 				}
@@ -1421,12 +1421,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form3.textBox3.Text, "^0*[0-9]{1,9}$") && form3.textBox3.Text != "") && int.Parse(form3.textBox3.Text) > 999) && int.Parse(form3.textBox3.Text) < 2256)
 					{
-						((Control)form3.textBox3).BackColor = SystemColors.Window;
+						form3.textBox3.BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form3.textBox3.Text);
 					}
 					else
 					{
-						((Control)form3.textBox3).BackColor = Color.Red;
+						form3.textBox3.BackColor = Color.Red;
 						UserDROAnIn2 = 0;
 					}
 				}
@@ -1434,12 +1434,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form3.textBox4.Text, "^0*[0-9]{1,9}$") && form3.textBox4.Text != "") && int.Parse(form3.textBox4.Text) > 999) && int.Parse(form3.textBox4.Text) < 2256)
 					{
-						((Control)form3.textBox4).BackColor = SystemColors.Window;
+						form3.textBox4.BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form3.textBox4.Text);
 					}
 					else
 					{
-						((Control)form3.textBox4).BackColor = Color.Red;
+						form3.textBox4.BackColor = Color.Red;
 						UserDROAnOut1 = 0;
 					}
 				}
@@ -1447,12 +1447,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form3.textBox5.Text, "^0*[0-9]{1,9}$") && form3.textBox5.Text != "") && int.Parse(form3.textBox5.Text) > 999) && int.Parse(form3.textBox5.Text) < 2256)
 					{
-						((Control)form3.textBox5).BackColor = SystemColors.Window;
+						form3.textBox5.BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form3.textBox5.Text);
 					}
 					else
 					{
-						((Control)form3.textBox5).BackColor = Color.Red;
+						form3.textBox5.BackColor = Color.Red;
 						UserDROAnOut2 = 0;
 					}
 				}
@@ -1466,12 +1466,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form4.textBox2.Text, "^0*[0-9]{1,9}$") && form4.textBox2.Text != "") && int.Parse(form4.textBox2.Text) > 999) && int.Parse(form4.textBox2.Text) < 2256)
 					{
-						((Control)form4.textBox2).BackColor = SystemColors.Window;
+						form4.textBox2.BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form4.textBox2.Text);
 					}
 					else
 					{
-						((Control)form4.textBox2).BackColor = Color.Red;
+						form4.textBox2.BackColor = Color.Red;
 						UserDROAnIn1 = 0;
 					}
 				}
@@ -1479,12 +1479,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form4.textBox3.Text, "^0*[0-9]{1,9}$") && form4.textBox3.Text != "") && int.Parse(form4.textBox3.Text) > 999) && int.Parse(form4.textBox3.Text) < 2256)
 					{
-						((Control)form4.textBox3).BackColor = SystemColors.Window;
+						form4.textBox3.BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form4.textBox3.Text);
 					}
 					else
 					{
-						((Control)form4.textBox3).BackColor = Color.Red;
+						form4.textBox3.BackColor = Color.Red;
 						UserDROAnIn2 = 0;
 					}
 				}
@@ -1492,12 +1492,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form4.textBox4.Text, "^0*[0-9]{1,9}$") && form4.textBox4.Text != "") && int.Parse(form4.textBox4.Text) > 999) && int.Parse(form4.textBox4.Text) < 2256)
 					{
-						((Control)form4.textBox4).BackColor = SystemColors.Window;
+						form4.textBox4.BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form4.textBox4.Text);
 					}
 					else
 					{
-						((Control)form4.textBox4).BackColor = Color.Red;
+						form4.textBox4.BackColor = Color.Red;
 						UserDROAnOut1 = 0;
 					}
 				}
@@ -1505,12 +1505,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form4.textBox5.Text, "^0*[0-9]{1,9}$") && form4.textBox5.Text != "") && int.Parse(form4.textBox5.Text) > 999) && int.Parse(form4.textBox5.Text) < 2256)
 					{
-						((Control)form4.textBox5).BackColor = SystemColors.Window;
+						form4.textBox5.BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form4.textBox5.Text);
 					}
 					else
 					{
-						((Control)form4.textBox5).BackColor = Color.Red;
+						form4.textBox5.BackColor = Color.Red;
 						UserDROAnOut2 = 0;
 					}
 				}
@@ -1524,12 +1524,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form5.textBox2.Text, "^0*[0-9]{1,9}$") && form5.textBox2.Text != "") && int.Parse(form5.textBox2.Text) > 999) && int.Parse(form5.textBox2.Text) < 2256)
 					{
-						((Control)form5.textBox2).BackColor = SystemColors.Window;
+						form5.textBox2.BackColor = SystemColors.Window;
 						UserDROAnIn1 = int.Parse(form5.textBox2.Text);
 					}
 					else
 					{
-						((Control)form5.textBox2).BackColor = Color.Red;
+						form5.textBox2.BackColor = Color.Red;
 						UserDROAnIn1 = 0;
 					}
 				}
@@ -1537,12 +1537,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form5.textBox3.Text, "^0*[0-9]{1,9}$") && form5.textBox3.Text != "") && int.Parse(form5.textBox3.Text) > 999) && int.Parse(form5.textBox3.Text) < 2256)
 					{
-						((Control)form5.textBox3).BackColor = SystemColors.Window;
+						form5.textBox3.BackColor = SystemColors.Window;
 						UserDROAnIn2 = int.Parse(form5.textBox3.Text);
 					}
 					else
 					{
-						((Control)form5.textBox3).BackColor = Color.Red;
+						form5.textBox3.BackColor = Color.Red;
 						UserDROAnIn2 = 0;
 					}
 				}
@@ -1550,12 +1550,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form5.textBox4.Text, "^0*[0-9]{1,9}$") && form5.textBox4.Text != "") && int.Parse(form5.textBox4.Text) > 999) && int.Parse(form5.textBox4.Text) < 2256)
 					{
-						((Control)form5.textBox4).BackColor = SystemColors.Window;
+						form5.textBox4.BackColor = SystemColors.Window;
 						UserDROAnOut1 = int.Parse(form5.textBox4.Text);
 					}
 					else
 					{
-						((Control)form5.textBox4).BackColor = Color.Red;
+						form5.textBox4.BackColor = Color.Red;
 						UserDROAnOut1 = 0;
 					}
 				}
@@ -1563,12 +1563,12 @@ internal partial class Module1
 				{
 					if (((Regex.IsMatch(form5.textBox5.Text, "^0*[0-9]{1,9}$") && form5.textBox5.Text != "") && int.Parse(form5.textBox5.Text) > 999) && int.Parse(form5.textBox5.Text) < 2256)
 					{
-						((Control)form5.textBox5).BackColor = SystemColors.Window;
+						form5.textBox5.BackColor = SystemColors.Window;
 						UserDROAnOut2 = int.Parse(form5.textBox5.Text);
 					}
 					else
 					{
-						((Control)form5.textBox5).BackColor = Color.Red;
+						form5.textBox5.BackColor = Color.Red;
 						UserDROAnOut2 = 0;
 					}
 				}
