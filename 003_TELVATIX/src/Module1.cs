@@ -899,11 +899,10 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void piDoDwell(double time)
   {
-    if (*(byte*)((nint)MainPlanner + 1171517) == (byte)0)
+    if (*(byte*)((nint)MainPlanner + 1171517) == 0)
       time *= 1000.0;
-    int num = (int)time - 200;
-    DwellTime = num;
-    if (num < 0)
+    DwellTime = (int)time - 200;
+    if (DwellTime < 0)
       DwellTime = 0;
     // GetTickCount wraps roughly every 49.7 days. The cast to int keeps only the low 32 bits.
     DwellStartTime = (int)GetTickCount();
@@ -922,21 +921,21 @@ internal partial class Module1
   internal static unsafe void piJogOff(short axis)
   {
     injog = false;
-    *(sbyte*)((nint)Engine + (int)axis * 96 + 163956) = (sbyte)0;
-    if (*(byte*)((nint)Engine + 163956) != (byte)0)
+    *(sbyte*)((nint)Engine + axis * 96 + 163956) = 0;
+    if (*(byte*)((nint)Engine + 163956) != 0)
       injog = true;
-    if (*(byte*)((nint)Engine + 164052) != (byte)0)
+    if (*(byte*)((nint)Engine + 164052) != 0)
       injog = true;
-    if (*(byte*)((nint)Engine + 164148) != (byte)0)
+    if (*(byte*)((nint)Engine + 164148) != 0)
       injog = true;
-    if (*(byte*)((nint)Engine + 164244) != (byte)0)
+    if (*(byte*)((nint)Engine + 164244) != 0)
       injog = true;
-    if (*(byte*)((nint)Engine + 164340) != (byte)0)
+    if (*(byte*)((nint)Engine + 164340) != 0)
       injog = true;
-    if (*(byte*)((nint)Engine + 164436) != (byte)0)
+    if (*(byte*)((nint)Engine + 164436) != 0)
       injog = true;
     else if (!injog)
-      *(sbyte*)((nint)Engine + 163910) = (sbyte)1;
+      *(sbyte*)((nint)Engine + 163910) = 1;
     JogOffAxis(axis);
   }
 
@@ -947,9 +946,9 @@ internal partial class Module1
   internal static unsafe void piPurge(short flags)
   {
     WaitForSingleObject(write_mutex, uint.MaxValue);
-    if (((int)flags & 1) != 0)
+    if ((flags & 1) != 0)
     {
-      if (*(byte*)((nint)Engine + 166633) != (byte)0)
+      if (*(byte*)((nint)Engine + 166633) != 0)
       {
         int num = *(int*)((nint)Engine + 167096);
         *(int*)((nint)Engine + 163920) = num;
@@ -958,9 +957,9 @@ internal partial class Module1
       else
         Xp16 = *(int*)((nint)Engine + 163920);
     }
-    if (((int)flags & 2) != 0)
+    if ((flags & 2) != 0)
     {
-      if (*(byte*)((nint)Engine + 166634) != (byte)0)
+      if (*(byte*)((nint)Engine + 166634) != 0)
       {
         int num = *(int*)((nint)Engine + 167100);
         *(int*)((nint)Engine + 164016) = num;
@@ -969,9 +968,9 @@ internal partial class Module1
       else
         Yp16 = *(int*)((nint)Engine + 164016);
     }
-    if (((int)flags & 4) != 0)
+    if ((flags & 4) != 0)
     {
-      if (*(byte*)((nint)Engine + 166635) != (byte)0)
+      if (*(byte*)((nint)Engine + 166635) != 0)
       {
         int num = *(int*)((nint)Engine + 167104);
         *(int*)((nint)Engine + 164112) = num;
@@ -980,9 +979,9 @@ internal partial class Module1
       else
         Zp16 = *(int*)((nint)Engine + 164112);
     }
-    if (((int)flags & 8) != 0)
+    if ((flags & 8) != 0)
     {
-      if (*(byte*)((nint)Engine + 166636) != (byte)0)
+      if (*(byte*)((nint)Engine + 166636) != 0)
       {
         int num = *(int*)((nint)Engine + 167108);
         *(int*)((nint)Engine + 164208) = num;
@@ -991,9 +990,9 @@ internal partial class Module1
       else
         Ap16 = *(int*)((nint)Engine + 164208);
     }
-    if (((int)flags & 16) != 0)
+    if ((flags & 16) != 0)
     {
-      if (*(byte*)((nint)Engine + 166637) != (byte)0)
+      if (*(byte*)((nint)Engine + 166637) != 0)
       {
         int num = *(int*)((nint)Engine + 167112);
         *(int*)((nint)Engine + 164304) = num;
@@ -1002,9 +1001,9 @@ internal partial class Module1
       else
         Bp16 = *(int*)((nint)Engine + 164304);
     }
-    if (((int)flags & 32) != 0)
+    if ((flags & 32) != 0)
     {
-      if (*(byte*)((nint)Engine + 166638) != (byte)0)
+      if (*(byte*)((nint)Engine + 166638) != 0)
       {
         int num = *(int*)((nint)Engine + 167116);
         *(int*)((nint)Engine + 164400) = num;
@@ -1038,32 +1037,32 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void piHome(short axis)
   {
-    if (*(int*)((nint)Engine + 163844) == *(int*)((nint)Engine + 163840) && *(byte*)((nint)Engine + 163908) == (byte)0 && *(byte*)((nint)Engine + 167278) == (byte)0)
+    if (*(int*)((nint)Engine + 163844) == *(int*)((nint)Engine + 163840) && *(byte*)((nint)Engine + 163908) == 0 && *(byte*)((nint)Engine + 167278) == 0)
     {
-      int index1 = (int)axis * 96;
+      int index1 = axis * 96;
       TrajBuffer* trajBufferPtr1 = (TrajBuffer*)((nint)Engine + index1);
       // For this branch the axis is linked to another axis, which is given by the index at 164012.
       // The request is routed to the linked axis instead of starting a homing run.
-      if (*(byte*)((nint)trajBufferPtr1 + 164009) != (byte)0)
+      if (*(byte*)((nint)trajBufferPtr1 + 164009) != 0)
       {
         int index2 = *(int*)((nint)trajBufferPtr1 + 164012);
-        if (*(byte*)((nint)Engine + index2 + 166553) != (byte)0)
-          *(sbyte*)((nint)Engine + (int)axis + 166553) = (sbyte)1;
-        *(sbyte*)((nint)trajBufferPtr1 + 163964) = (sbyte)0;
+        if (*(byte*)((nint)Engine + index2 + 166553) != 0)
+          *(sbyte*)((nint)Engine + axis + 166553) = 1;
+        *(sbyte*)((nint)trajBufferPtr1 + 163964) = 0;
       }
       else
       {
         HomeAxis = (uint)axis;
         WaitForSingleObject(write_mutex, uint.MaxValue);
-        if (*(byte*)((nint)MainPlanner + 2745206) != (byte)0)
+        if (*(byte*)((nint)MainPlanner + 2745206) != 0)
         {
           // In this mode axis is treated as a bit mask over six axes. Each selected axis takes its
           // stored home value directly instead of running a homing move.
           for (int index3 = 0; index3 < 6; ++index3)
           {
-            if (((int)axis >> index3 & 1) != 0)
+            if ((axis >> index3 & 1) != 0)
             {
-              *(sbyte*)((nint)Engine + index3 + 166553) = (sbyte)1;
+              *(sbyte*)((nint)Engine + index3 + 166553) = 1;
               *(int*)((nint)Engine + index3 * 96 + 163920) = *(int*)((nint)Engine + index3 * 4 + 167096);
             }
           }
@@ -1072,26 +1071,26 @@ internal partial class Module1
         {
           // This is a per-axis integer times a per-axis double divided by 100, used as a
           // percentage. For example, 50 and 2000.0 give 1000.0.
-          HomeSpeed = (double)*(int*)((nint)MainPlanner + axis * 4 + 801584) * *(double*)((nint)MainPlanner + axis * 8 + 586952) / 100.0;
+          HomeSpeed = *(int*)((nint)MainPlanner + axis * 4 + 801584) * *(double*)((nint)MainPlanner + axis * 8 + 586952) / 100.0;
           if (!ethBusy)
           {
             ethBusy = true;
             ETHHomeOn();
             ethBusy = false;
           }
-          *(sbyte*)((nint)MainPlanner + 2384336) = (sbyte)0;
-          *(sbyte*)((nint)Engine + 166784) = (sbyte)1;
+          *(sbyte*)((nint)MainPlanner + 2384336) = 0;
+          *(sbyte*)((nint)Engine + 166784) = 1;
           HomeRun = true;
-          *(sbyte*)((nint)Engine + index1 + 163964) = (sbyte)1;
-          *(sbyte*)((nint)Engine + (int)axis + 166553) = (sbyte)0;
+          *(sbyte*)((nint)Engine + index1 + 163964) = 1;
+          *(sbyte*)((nint)Engine + axis + 166553) = 0;
           // Slaved A, B and C axes that follow the axis being homed have their flag cleared as
           // well.
-          if (*(byte*)((nint)Engine + 164297) != (byte)0 && *(int*)((nint)Engine + 164300) == (int)HomeAxis)
-            *(sbyte*)((nint)Engine + 166556) = (sbyte)0;
-          if (*(byte*)((nint)Engine + 164393) != (byte)0 && *(int*)((nint)Engine + 164396) == (int)HomeAxis)
-            *(sbyte*)((nint)Engine + 166557) = (sbyte)0;
-          if (*(byte*)((nint)Engine + 164489) != (byte)0 && *(int*)((nint)Engine + 164492) == (int)HomeAxis)
-            *(sbyte*)((nint)Engine + 166558) = (sbyte)0;
+          if (*(byte*)((nint)Engine + 164297) != 0 && *(int*)((nint)Engine + 164300) == (int)HomeAxis)
+            *(sbyte*)((nint)Engine + 166556) = 0;
+          if (*(byte*)((nint)Engine + 164393) != 0 && *(int*)((nint)Engine + 164396) == (int)HomeAxis)
+            *(sbyte*)((nint)Engine + 166557) = 0;
+          if (*(byte*)((nint)Engine + 164489) != 0 && *(int*)((nint)Engine + 164492) == (int)HomeAxis)
+            *(sbyte*)((nint)Engine + 166558) = 0;
         }
         ReleaseMutex(write_mutex);
       }
@@ -1137,25 +1136,25 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void GetOut()
   {
-    OUT1 = (ushort)65535;
-    OUT2 = (ushort)65535;
-    OUT3 = (ushort)65535;
+    OUT1 = 65535;
+    OUT2 = 65535;
+    OUT3 = 65535;
     for (int index1 = 0; index1 < 30; ++index1)
     {
-      if (*(byte*)((nint)Engine + (index1 + 33088) * 5) == (byte)0)
+      if (*(byte*)((nint)Engine + (index1 + 33088) * 5) == 0)
         continue;
       TrajBuffer* output = (TrajBuffer*)((nint)Engine + index1 * 5);
       int register;
       int mask;
       if (!FindOutputBit(*(sbyte*)((nint)output + 165442), *(sbyte*)((nint)output + 165441), out register, out mask))
         continue;
-      bool inverted = *(byte*)((nint)output + 165443) != (byte)0;
+      bool inverted = *(byte*)((nint)output + 165443) != 0;
       bool clear;
       // An output is asserted when its state flag is set and the flag at 166367 is clear. The
       // inverted flag flips the result. When the flag at 166367 is set, every output falls back to
       // its idle level. For example, a non-inverted, set output clears its bit, and an inverted
       // output with its state clear clears its bit too.
-      if (*(byte*)((nint)output + 165444) != (byte)0 && *(byte*)((nint)Engine + 166367) == (byte)0)
+      if (*(byte*)((nint)output + 165444) != 0 && *(byte*)((nint)Engine + 166367) == 0)
         clear = !inverted;
       else
         clear = inverted;
@@ -1181,53 +1180,53 @@ internal partial class Module1
     TrajBuffer* trajBufferPtr = (TrajBuffer*)((nint)Engine + 164593);
     do
     {
-      if (*(byte*)((nint)trajBufferPtr + 1 - 2) != (byte)0 && (int)*(sbyte*)((nint)trajBufferPtr + 1) == 1)
+      if (*(byte*)((nint)trajBufferPtr + 1 - 2) != 0 && *(sbyte*)((nint)trajBufferPtr + 1) == 1)
       {
         sbyte pin = *(sbyte*)trajBufferPtr;
         // Only pins 10 to 13 and 15 come from the INPA and INPB words. Any other pin, or a port
         // other than 1 or 2, leaves that input unchanged.
-        if ((int)pin < 16 && (int)pin > 0)
+        if (pin < 16 && pin > 0)
         {
           switch (pin)
           {
             case 10:
-              SetInp(index, (int)INPB & 16384);
+              SetInp(index, INPB & 16384);
               break;
             case 11:
-              SetInp(index, (int)INPB & 4096);
+              SetInp(index, INPB & 4096);
               break;
             case 12:
-              SetInp(index, (int)INPB & 1);
+              SetInp(index, INPB & 1);
               break;
             case 13:
-              SetInp(index, (int)INPA & 1);
+              SetInp(index, INPA & 1);
               break;
             case 15:
-              SetInp(index, (int)INPA & 4096);
+              SetInp(index, INPA & 4096);
               break;
           }
         }
       }
       // The port 2 mapping must stay in step with the yellow indicators in InOutMonitor and with
       // KonvInp.
-      if (*(byte*)((nint)trajBufferPtr + 1 - 2) != (byte)0 && (int)*(sbyte*)((nint)trajBufferPtr + 1) == 2)
+      if (*(byte*)((nint)trajBufferPtr + 1 - 2) != 0 && *(sbyte*)((nint)trajBufferPtr + 1) == 2)
       {
         switch (*(sbyte*)trajBufferPtr)
         {
           case 10:
-            SetInp(index, (int)INPA & 256);
+            SetInp(index, INPA & 256);
             break;
           case 11:
-            SetInp(index, (int)INPA & 16);
+            SetInp(index, INPA & 16);
             break;
           case 12:
-            SetInp(index, (int)INPA & 4);
+            SetInp(index, INPA & 4);
             break;
           case 13:
-            SetInp(index, (int)INPB & 8192);
+            SetInp(index, INPB & 8192);
             break;
           case 15:
-            SetInp(index, (int)INPA & 32);
+            SetInp(index, INPA & 32);
             break;
         }
       }
@@ -1283,50 +1282,50 @@ internal partial class Module1
 
     // Output indicators are red when their bit is clear, which matches the active-low words that
     // GetOut builds.
-    SetBackColor(dialog.pictureBox1, ((int)OutS2 & 16) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox2, ((int)OutS2 & 8) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox3, ((int)OutS2 & 2) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox4, ((int)OutS1 & 2) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox5, ((int)OutS2 & 1024) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox6, ((int)OutS3 & 1) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox7, ((int)OutS1 & 1024) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox8, ((int)OutS2 & 256) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox9, ((int)OutS2 & 512) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox14, ((int)OutS2 & 32) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox16, ((int)OutS2 & 4) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox17, ((int)OutS2 & 1) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox44, ((int)OutS3 & 32768) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox43, ((int)OutS1 & 16384) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox42, ((int)OutS1 & 16) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox41, ((int)OutS3 & 32) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox40, ((int)OutS1 & 32768) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox39, ((int)OutS3 & 16) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox38, ((int)OutS3 & 2) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox37, ((int)OutS1 & 4) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox36, ((int)OutS3 & 512) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox31, ((int)OutS3 & 16384) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox29, ((int)OutS3 & 1024) != 0 ? Color.LightGray : Color.Red);
-    SetBackColor(dialog.pictureBox28, ((int)OutS1 & 8) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox1, (OutS2 & 16) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox2, (OutS2 & 8) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox3, (OutS2 & 2) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox4, (OutS1 & 2) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox5, (OutS2 & 1024) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox6, (OutS3 & 1) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox7, (OutS1 & 1024) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox8, (OutS2 & 256) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox9, (OutS2 & 512) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox14, (OutS2 & 32) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox16, (OutS2 & 4) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox17, (OutS2 & 1) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox44, (OutS3 & 32768) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox43, (OutS1 & 16384) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox42, (OutS1 & 16) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox41, (OutS3 & 32) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox40, (OutS1 & 32768) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox39, (OutS3 & 16) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox38, (OutS3 & 2) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox37, (OutS1 & 4) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox36, (OutS3 & 512) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox31, (OutS3 & 16384) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox29, (OutS3 & 1024) != 0 ? Color.LightGray : Color.Red);
+    SetBackColor(dialog.pictureBox28, (OutS1 & 8) != 0 ? Color.LightGray : Color.Red);
 
-    SetBackColor(dialog.pictureBox10, ((int)INPB & 16384) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox11, ((int)INPB & 4096) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox12, ((int)INPB & 1) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox13, ((int)INPA & 1) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox15, ((int)INPA & 4096) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox35, ((int)INPA & 256) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox34, ((int)INPA & 16) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox33, ((int)INPA & 4) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox32, ((int)INPB & 8192) != 0 ? Color.Yellow : Color.LightGray);
-    SetBackColor(dialog.pictureBox30, ((int)INPA & 32) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox10, (INPB & 16384) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox11, (INPB & 4096) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox12, (INPB & 1) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox13, (INPA & 1) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox15, (INPA & 4096) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox35, (INPA & 256) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox34, (INPA & 16) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox33, (INPA & 4) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox32, (INPB & 8192) != 0 ? Color.Yellow : Color.LightGray);
+    SetBackColor(dialog.pictureBox30, (INPA & 32) != 0 ? Color.Yellow : Color.LightGray);
 
-    if (!HRUN && *(byte*)((nint)Engine + 166367) == (byte)0)
+    if (!HRUN && *(byte*)((nint)Engine + 166367) == 0)
     {
       SetBackColor(dialog.pictureBox18, *(int*)((nint)Engine + 166476) == 0 ? Color.Red : Color.LightGray);
       SetBackColor(dialog.pictureBox19, Color.LightGray);
     }
     else
     {
-      SetBackColor(dialog.pictureBox19, *(byte*)((nint)Engine + 166367) != (byte)0 ? Color.LightGray : Color.Red);
+      SetBackColor(dialog.pictureBox19, *(byte*)((nint)Engine + 166367) != 0 ? Color.LightGray : Color.Red);
       SetBackColor(dialog.pictureBox18, Color.LightGray);
     }
 
@@ -1348,7 +1347,7 @@ internal partial class Module1
     SetBackColor(dialog.pictureBox20, Jog ? Color.Red : Color.LightGray);
     SetBackColor(dialog.pictureBox21, *(int*)((nint)Engine + 166476) != 0 ? Color.Red : Color.LightGray);
     SetBackColor(dialog.pictureBox22, Home ? Color.Red : Color.LightGray);
-    SetBackColor(dialog.pictureBox23, *(byte*)((nint)Engine + 166367) != (byte)0 ? Color.Red : Color.LightGray);
+    SetBackColor(dialog.pictureBox23, *(byte*)((nint)Engine + 166367) != 0 ? Color.Red : Color.LightGray);
     SetBackColor(dialog.pictureBox24, SZLIMIT ? Color.Red : Color.LightGray);
     SetBackColor(dialog.pictureBox25, HLIMIT ? Color.Red : Color.LightGray);
     SetBackColor(dialog.pictureBox27, ProbeJB ? Color.Red : Color.LightGray);
@@ -1414,30 +1413,30 @@ internal partial class Module1
     Yoffi = *(int*)source2;
     TrajBuffer* source3 = (TrajBuffer*)((nint)Engine + 164112);
     Zoffi = *(int*)source3;
-    if (*(byte*)((nint)Engine + 164297) != (byte)0)
+    if (*(byte*)((nint)Engine + 164297) != 0)
       Aoffi = 0;
     else
       Aoffi = *(int*)((nint)Engine + 164208);
-    if (*(byte*)((nint)Engine + 164393) != (byte)0)
+    if (*(byte*)((nint)Engine + 164393) != 0)
       Boffi = 0;
     else
       Boffi = *(int*)((nint)Engine + 164304);
-    if (*(byte*)((nint)Engine + 164489) != (byte)0)
+    if (*(byte*)((nint)Engine + 164489) != 0)
       Coffi = 0;
     else
       Coffi = *(int*)((nint)Engine + 164400);
     int num1 = *(int*)source1;
-    Xoffd = 1.0 / *(double*)((nint)MainPlanner + 586904) * (double)num1;
+    Xoffd = 1.0 / *(double*)((nint)MainPlanner + 586904) * num1;
     int num2 = *(int*)source2;
-    Yoffd = 1.0 / *(double*)((nint)MainPlanner + 586912) * (double)num2;
+    Yoffd = 1.0 / *(double*)((nint)MainPlanner + 586912) * num2;
     int num3 = *(int*)source3;
-    Zoffd = 1.0 / *(double*)((nint)MainPlanner + 586920) * (double)num3;
+    Zoffd = 1.0 / *(double*)((nint)MainPlanner + 586920) * num3;
     int num4 = *(int*)((nint)Engine + 164208);
-    Aoffd = 1.0 / *(double*)((nint)MainPlanner + 586928) * (double)num4;
+    Aoffd = 1.0 / *(double*)((nint)MainPlanner + 586928) * num4;
     int num5 = *(int*)((nint)Engine + 164304);
-    Boffd = 1.0 / *(double*)((nint)MainPlanner + 586936) * (double)num5;
+    Boffd = 1.0 / *(double*)((nint)MainPlanner + 586936) * num5;
     int num6 = *(int*)((nint)Engine + 164400);
-    Coffd = 1.0 / *(double*)((nint)MainPlanner + 586944) * (double)num6;
+    Coffd = 1.0 / *(double*)((nint)MainPlanner + 586944) * num6;
     Xp16 = num1;
     Yp16 = num2;
     Zp16 = num3;
@@ -1526,11 +1525,11 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool StepCheck(sbyte Ax)
   {
-    TrajBuffer* source = (TrajBuffer*)((nint)Engine + (int)Ax * 96);
-    if (*(byte*)((nint)source + 163955) != (byte)0)
+    TrajBuffer* source = (TrajBuffer*)((nint)Engine + Ax * 96);
+    if (*(byte*)((nint)source + 163955) != 0)
     {
       sbyte num = *(sbyte*)((nint)source + 163930);
-      if (num == (sbyte)1 || num == (sbyte)2)
+      if (num == 1 || num == 2)
       {
         sbyte pin = *(sbyte*)((nint)source + 163928);
         if ((pin > 0 && pin < 10) || pin == 14 || pin == 16 || pin == 17)
@@ -1546,11 +1545,11 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool DirCheck(sbyte Ax)
   {
-    TrajBuffer* source = (TrajBuffer*)((nint)Engine + (int)Ax * 96);
-    if (*(byte*)((nint)source + 163955) != (byte)0)
+    TrajBuffer* source = (TrajBuffer*)((nint)Engine + Ax * 96);
+    if (*(byte*)((nint)source + 163955) != 0)
     {
       sbyte num = *(sbyte*)((nint)source + 163931);
-      if (num == (sbyte)1 || num == (sbyte)2)
+      if (num == 1 || num == 2)
       {
         sbyte pin = *(sbyte*)((nint)source + 163929);
         if ((pin > 0 && pin < 10) || pin == 14 || pin == 16 || pin == 17)
@@ -1567,11 +1566,11 @@ internal partial class Module1
   [return: MarshalAs(UnmanagedType.U1)]
   internal static unsafe bool InpCheck(sbyte Ax)
   {
-    if (*(byte*)((nint)Engine + (Ax + 10287) * 16) != (byte)0)
+    if (*(byte*)((nint)Engine + (Ax + 10287) * 16) != 0)
     {
-      TrajBuffer* source = (TrajBuffer*)((nint)Engine + (int)Ax * 16);
+      TrajBuffer* source = (TrajBuffer*)((nint)Engine + Ax * 16);
       sbyte num = *(sbyte*)((nint)source + 164594);
-      if (num == (sbyte)1 || num == (sbyte)2)
+      if (num == 1 || num == 2)
       {
         switch (*(sbyte*)((nint)source + 164593))
         {
@@ -1593,7 +1592,7 @@ internal partial class Module1
   /// </summary>
   internal static unsafe void OutStateCheck()
   {
-    if ((int)OUTBe1 == 0 && (int)OUTBe2 == 0 && (int)OUTBe3 == 0 && (int)OUTKi1 == 0 && (int)OUTKi2 == 0 && (int)OUTKi3 == 0)
+    if (OUTBe1 == 0 && OUTBe2 == 0 && OUTBe3 == 0 && OUTKi1 == 0 && OUTKi2 == 0 && OUTKi3 == 0)
       return;
     // Only records 7 to 29 are checked, and 13 to 15 are skipped. These are the same index ranges
     // that CommCheck maps to slots.
@@ -1601,7 +1600,7 @@ internal partial class Module1
     {
       if (index == 13 || index == 14 || index == 15)
         continue;
-      if (*(byte*)((nint)Engine + (index + 33088) * 5) == (byte)0)
+      if (*(byte*)((nint)Engine + (index + 33088) * 5) == 0)
         continue;
       TrajBuffer* output = (TrajBuffer*)((nint)Engine + index * 5);
       int register;
@@ -1613,9 +1612,9 @@ internal partial class Module1
       // A reset is applied after a set. When the same bit appears in both, the output ends up
       // cleared.
       if ((set & mask) > 0)
-        *(sbyte*)((nint)output + 165444) = (sbyte)1;
+        *(sbyte*)((nint)output + 165444) = 1;
       if ((reset & mask) > 0)
-        *(sbyte*)((nint)output + 165444) = (sbyte)0;
+        *(sbyte*)((nint)output + 165444) = 0;
     }
   }
 
@@ -1662,35 +1661,35 @@ internal partial class Module1
   internal static unsafe bool CodeKi(byte* ETHData, int DLenght)
   {
     // The packet ID is read big-endian. For example, bytes 0x12 and 0x34 give 0x1234.
-    PacketID = (ushort)((uint)(ushort)((uint)*(ETHData + 4) << 8) + (uint)*(ETHData + 5));
-    CodeKey = (uint)PacketID + 538181632U;
+    PacketID = (ushort)((*(ETHData + 4) << 8) + *(ETHData + 5));
+    CodeKey = PacketID + 538181632U;
     // Two key values are drawn and thrown away before the first data byte, the same as in SetKey.
     // Both sides of the link have to skip the same number of values.
     GetCode();
     GetCode();
-    byte num1 = (byte)((uint)*ETHData - (uint)GetCode());
-    *ETHData = num1;
-    byte num2 = (byte)((uint)*(ETHData + 1) - (uint)GetCode());
-    *(ETHData + 1) = num2;
-    byte num3 = (byte)((uint)*(ETHData + 2) - (uint)GetCode());
-    *(ETHData + 2) = num3;
+    byte first = (byte)(*ETHData - GetCode());
+    *ETHData = first;
+    byte second = (byte)(*(ETHData + 1) - GetCode());
+    *(ETHData + 1) = second;
+    byte third = (byte)(*(ETHData + 2) - GetCode());
+    *(ETHData + 2) = third;
     // Bytes 0 to 2 must decode to the three-byte header 35, 45, 62. If they don't, the rest of the
     // packet is left encoded and false is returned.
-    if ((int)num1 == 35 && (int)num2 == 45 && (int)num3 == 62)
+    if (first == 35 && second == 45 && third == 62)
     {
-      *(ETHData + 3) = (byte)((uint)*(ETHData + 3) - (uint)GetCode());
+      *(ETHData + 3) = (byte)(*(ETHData + 3) - GetCode());
       // The loop starts at 6 because bytes 4 and 5 hold the packet ID in plain form. The checksum
       // bytes at the end are decoded too.
-      for (ushort num4 = 6; (int)num4 < DLenght; ++num4)
-        *(ETHData + num4) = (byte)((uint)*(ETHData + num4) - (uint)GetCode());
-      ushort num5 = 0;
+      for (ushort index = 6; index < DLenght; ++index)
+        *(ETHData + index) = (byte)(*(ETHData + index) - GetCode());
+      ushort sum = 0;
       // The sum covers every byte except the last two, so DLenght must be at least 2. The ushort
       // sum wraps modulo 65536.
-      int num7 = DLenght - 2;
-      for (ushort num6 = 0; (int)num6 < num7; ++num6)
-        num5 = (ushort)((uint)*(ETHData + num6) + (uint)num5);
+      int summed = DLenght - 2;
+      for (ushort index = 0; index < summed; ++index)
+        sum = (ushort)(*(ETHData + index) + sum);
       // The last two decoded bytes hold the expected sum, high byte first.
-      return (uint)num5 == ((uint)*(ETHData + DLenght - 2) << 8) + (uint)*(ETHData + DLenght - 1);
+      return sum == (*(ETHData + DLenght - 2) << 8) + *(ETHData + DLenght - 1);
     }
     return false;
   }
