@@ -508,11 +508,11 @@ internal partial class Module1
 	internal static unsafe void OutCheck()
 	{
 		byte* signal = (byte*)Engine + 165476;
-		// Ports 13 to 15 are skipped, and a signal set to pin zero is ignored here even though the
+		// Records 13 to 15 are skipped, and a signal set to pin zero is ignored here even though the
 		// table gives pin zero a mask.
-		for (int port = 7; port < 19; port++, signal += 5)
+		for (int record = 7; record < 19; record++, signal += 5)
 		{
-			if (port >= 13 && port <= 15)
+			if (record >= 13 && record <= 15)
 			{
 				continue;
 			}
@@ -528,16 +528,16 @@ internal partial class Module1
 			int mask = OutputPinMask(pin);
 			if (mask != 0)
 			{
-				SetOut(port, OutState & mask);
+				SetOut(record, OutState & mask);
 			}
 		}
 	}
 
-	internal static unsafe void SetOut(int x, int i)
+	internal static unsafe void SetOut(int record, int state)
 	{
-		byte* signal = (byte*)Engine + x * 5;
+		byte* signal = (byte*)Engine + record * 5;
 		bool negated = signal[165443] != 0;
-		*(sbyte*)(signal + 165444) = (sbyte)((i != 0) == negated ? 1 : 0);
+		*(sbyte*)(signal + 165444) = (sbyte)((state != 0) == negated ? 1 : 0);
 	}
 
 	internal static int CommCheck(int x)

@@ -167,29 +167,19 @@ public class XMLNetProfile {
 
 	public void WriteBool(string entry, bool value)
 	{
-		string s;
-		bool b = value;
-
-		s = b.ToString();
-		SetEntry(entry, s);
+		SetEntry(entry, value.ToString());
 	}
 
 	public void WriteInt(string entry, int value)
 	{
-		string s;
-		int i = value;
-		s = i.ToString();
-		SetEntry(entry, s);
+		SetEntry(entry, value.ToString());
 	}
 
 	public void WriteDouble(string entry, double value)
 	{
-		string s;
-		double d = value;
 		// ToString uses the current culture, so a comma decimal separator written here must be
 		// read back under the same culture.
-		s = d.ToString();
-		SetEntry(entry, s);
+		SetEntry(entry, value.ToString());
 	}
 
 	public void WriteString(string entry, string value)

@@ -3688,29 +3688,29 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Drives output record x from a state bit, honouring its polarity byte. The output is 1 when
-	/// the bit's truth equals the polarity flag. Example: i=8 with polarity 1 gives 1; i=0 with
-	/// polarity 1 gives 0.
+	/// Drives output record from a state bit, honouring its polarity byte. The output is 1 when
+	/// the bit's truth equals the polarity flag. Example: state=8 with polarity 1 gives 1; state=0
+	/// with polarity 1 gives 0.
 	/// </summary>
-	internal unsafe static void SetOut(int x, int i)
+	internal unsafe static void SetOut(int record, int state)
 	{
-		// Output records are 5 bytes apart, so record x starts at x*5. The polarity byte comes
-		// just before the value byte.
-		byte* output = (byte*)Engine + x * 5;
+		// Output records are 5 bytes apart, so a record starts at record*5. The polarity byte
+		// comes just before the value byte.
+		byte* output = (byte*)Engine + record * 5;
 		bool polarity = output[165443] != 0;
-		output[165444] = (byte)(((i != 0) == polarity) ? 1 : 0);
+		output[165444] = (byte)(((state != 0) == polarity) ? 1 : 0);
 	}
 
 	/// <summary>
 	/// Inverse of SetOut: the output is 1 when the bit's truth differs from the polarity flag.
-	/// Example: i=8 with polarity 1 gives 0. The boards with MBNUM 6 and 4 use this form, MBNUM 10
+	/// Example: state=8 with polarity 1 gives 0. The boards with MBNUM 6 and 4 use this form, MBNUM 10
 	/// uses SetOut.
 	/// </summary>
-	internal unsafe static void SetOutN(int x, int i)
+	internal unsafe static void SetOutN(int record, int state)
 	{
-		byte* output = (byte*)Engine + x * 5;
+		byte* output = (byte*)Engine + record * 5;
 		bool polarity = output[165443] != 0;
-		output[165444] = (byte)(((i != 0) != polarity) ? 1 : 0);
+		output[165444] = (byte)(((state != 0) != polarity) ? 1 : 0);
 	}
 
 	internal static void ThrowOutOfMemory()

@@ -287,7 +287,7 @@ internal partial class Module1
   [SuppressUnmanagedCodeSecurity]
   public static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-  [DllImport("?", CallingConvention = CallingConvention.Cdecl,
+  [DllImport("msvcrt", CallingConvention = CallingConvention.Cdecl,
       EntryPoint = "__CxxExceptionFilter", SetLastError = true)]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [SuppressUnmanagedCodeSecurity]
@@ -872,7 +872,7 @@ internal partial class Module1
     {
       WaitForSingleObject(write_mutex, uint.MaxValue);
       if (!Indulas && !Probe && *(byte*)((nint)MainPlanner + 2384624) == 0)
-        ETHout(20);
+        ETHout(ETHStatus);
       // The buffer level is sampled here before the block sends run.
       ZbuffT = Zbuff - 1;
       SendBlock();
@@ -1366,11 +1366,11 @@ internal partial class Module1
     dialog.label37.Text = Cp16.ToString();
     // The buffer fill is scaled by 110 and capped at 100 to stay in the progress bar's range.
     // HWbuffSize must not be zero.
-    int e1 = ZbuffT * 110 / HWbuffSize;
-    if (e1 > 100)
-      e1 = 100;
-    dialog.label12.Text = e1.ToString() + "%";
-    dialog.progressBar1.Value = e1;
+    int fill = ZbuffT * 110 / HWbuffSize;
+    if (fill > 100)
+      fill = 100;
+    dialog.label12.Text = fill.ToString() + "%";
+    dialog.progressBar1.Value = fill;
     dialog.label13.Text = Errorcont.ToString();
     dialog.label36.Text = ((int)Time).ToString();
   }
@@ -1458,23 +1458,23 @@ internal partial class Module1
   {
     if (MG.xyzDemoDialog == null || !MG.xyzDemoDialog.Visible)
       return;
-    XYZDemoDialog xyzDemoDialog1 = MG.xyzDemoDialog;
-    EncAPin = xyzDemoDialog1.comboBox2.SelectedIndex;
-    EncBPin = xyzDemoDialog1.comboBox3.SelectedIndex;
-    EncAPort = xyzDemoDialog1.comboBox4.SelectedIndex;
-    EncBPort = xyzDemoDialog1.comboBox5.SelectedIndex;
-    EncRevDir = xyzDemoDialog1.checkBox5.Checked;
-    if (Regex.IsMatch(xyzDemoDialog1.textBox2.Text, "^[0-9]*$"))
+    XYZDemoDialog dialog = MG.xyzDemoDialog;
+    EncAPin = dialog.comboBox2.SelectedIndex;
+    EncBPin = dialog.comboBox3.SelectedIndex;
+    EncAPort = dialog.comboBox4.SelectedIndex;
+    EncBPort = dialog.comboBox5.SelectedIndex;
+    EncRevDir = dialog.checkBox5.Checked;
+    if (Regex.IsMatch(dialog.textBox2.Text, "^[0-9]*$"))
     {
-      if (xyzDemoDialog1.textBox2.Text != "")
+      if (dialog.textBox2.Text != "")
       {
         // A digit string too long for int leaves 0, which the check below sets to 1.
-        int.TryParse(xyzDemoDialog1.textBox2.Text, out EncPPR);
+        int.TryParse(dialog.textBox2.Text, out EncPPR);
       }
       else
       {
         MessageBox.Show("Invalid PPR number!", "UC400ETH CNC motion controller", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-        xyzDemoDialog1.textBox2.Text = "1";
+        dialog.textBox2.Text = "1";
         EncPPR = 1;
       }
     }

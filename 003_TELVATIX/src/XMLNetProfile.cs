@@ -163,20 +163,17 @@ public class XMLNetProfile
     
     public void WriteBool(string entry, bool value)
     {
-        string stringValue = value.ToString();
-        SetEntry(entry, stringValue);
+        SetEntry(entry, value.ToString());
     }
     
     public void WriteInt(string entry, int value)
     {
-        string stringValue = value.ToString();
-        SetEntry(entry, stringValue);
+        SetEntry(entry, value.ToString());
     }
     
     public void WriteDouble(string entry, double value)
     {
-        string stringValue = value.ToString();
-        SetEntry(entry, stringValue);
+        SetEntry(entry, value.ToString());
     }
     
     public void WriteString(string entry, string value)
